@@ -1,0 +1,33 @@
+/*
+ * Button for meshes: adds a MeshCollider so touch raycasts hit it, and defaults an unset target to
+ * the main camera object.
+ */
+using UnityEngine;
+
+public class ModelNodeButton : Button {
+
+	void Awake() {
+        if (gameObject.GetComponent<MeshCollider>() == null)
+        {
+            gameObject.AddComponent<MeshCollider>();
+        }
+		
+	}
+			
+	void Start () 
+	{
+		if (target == null) {
+			target = Camera.main.gameObject;
+		}
+	}
+
+    void OnDrawGizmosSelected() 
+    { 
+    
+    }
+
+    void OnDrawGizmos()
+    { 
+    
+    }
+}
