@@ -1,5 +1,5 @@
 /*
- * Explicit values make None zero and keep every stored number fixed.
+ * Explicit values make ButtonAnimationNone zero and keep every stored number fixed.
  */
 using UnityEngine;
 
@@ -7,7 +7,7 @@ using UnityEngine;
  * Controller를 사용할 때 필요한 Animation의 종류를 나타낸다.
  */
 public enum ButtonAnimationType{
-	None=0,
+	ButtonAnimationNone=0,
 	Bigger=1,
 	Smaller=2,
 	MoveLeft=3,

@@ -28,7 +28,7 @@ public class SWAnimator : ScriptableObject
     if (easeType != AnimatorEaseType.AnimationCurve)
     {
 
-      parms.Ease(easeType);
+      parms.Ease((EaseType)easeType);
     }
     return HOTween.To(target, duration, parms);
   }
@@ -40,7 +40,7 @@ public class SWAnimator : ScriptableObject
     if (easeType != AnimatorEaseType.AnimationCurve)
     {
 
-      parms.Ease(easeType);
+      parms.Ease((EaseType)easeType);
     }
     return HOTween.From(target, duration, parms);
   }
@@ -55,7 +55,7 @@ public class SWAnimator : ScriptableObject
     if (easeType != AnimatorEaseType.AnimationCurve)
     {
 
-      parms.Ease(easeType);
+      parms.Ease((EaseType)easeType);
     }
 
     TweenParms parmsI = new TweenParms();
@@ -63,7 +63,7 @@ public class SWAnimator : ScriptableObject
     if (easeType != AnimatorEaseType.AnimationCurve)
     {
 
-      parmsI.Ease(easeType);
+      parmsI.Ease((EaseType)easeType);
     }
     Sequence instance = new Sequence(new SequenceParms().Loops(loops, LoopType.Restart));
     instance.Append(HOTween.To(target, duration, parms));
@@ -252,7 +252,7 @@ public class SWAnimator : ScriptableObject
     if (easeType != AnimatorEaseType.AnimationCurve)
     {
 
-      parms.Ease(easeType);
+      parms.Ease((EaseType)easeType);
     }
     HOTween.From(t, duration, parms);
   }

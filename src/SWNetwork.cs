@@ -236,7 +236,7 @@ public class SWNetwork : MonoBehaviour
     {
         object component = UnityEngine.GameObject.Find(gameObjectName).GetComponent(scriptName);
         var method = component.GetType().GetMethod(methodName, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
-        var argList = ClassExtend.ToJsonData(SWNetwork.GetString(args));
+        var argList = JsonData.CreateFromString(SWNetwork.GetString(args));
         var paramCount = method.GetParameters().Length;
         var parameters = new object[paramCount];
         var index = 0;

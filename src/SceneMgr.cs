@@ -196,7 +196,7 @@ public class SceneMgr : MonoBehaviour
 
         _sceneName = sceneName;
         _duration = duration;
-        _easeType = easeType;
+        _easeType = (Holoville.HOTween.EaseType)easeType;
 
         if (sceneChageEffect == SceneChageEffect.TurnBlack || sceneChageEffect == SceneChageEffect.TurnWhite)
         {

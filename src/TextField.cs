@@ -381,7 +381,7 @@ public class TextField : MonoBehaviour
         }
 
         Shader sha = null;
-        if (fontShaderType == FontShaderType.Default)
+        if (fontShaderType == FontShaderType.Normal)
         {
             sha = Shader.Find("Swift/FontMask");
         }

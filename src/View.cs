@@ -157,7 +157,7 @@ public class View : MonoBehaviour{
             //button
             Button b = GetComponent<Button>();
             if(b){
-                if(b.appearanceType != AppearanceType.Simple){
+                if(b.appearanceType != ButtonAppearance.Texture){
 					GetComponent<Renderer>().enabled = false;
 				}
                 if(value){

@@ -1,0 +1,9 @@
+/*
+ * Payment service a generated QR code belongs to.
+ */
+using UnityEngine;
+
+public enum QRCodeType{
+	Alipay,
+	Wechat
+}

@@ -1,0 +1,129 @@
+// Stand-ins for Unity's Time, Input (keys and touches injected by the host or a test for one frame),
+// Touch, KeyCode, Debug (to the console) and the script attributes.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledDeltaTime { get { return deltaTime; } }
+		public static float realtimeSinceStartup { get; private set; }
+		public static float timeSinceLevelLoad { get { return time; } }
+		public static float fixedDeltaTime = 0.02f;
+		public static float timeScale = 1f;
+		public static int frameCount { get; private set; }
+		internal static void Advance(float dt)
+		{
+			deltaTime = dt * timeScale;
+			time += deltaTime;
+			realtimeSinceStartup += dt;
+			frameCount++;
+		}
+	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	public class Gyroscope
+	{
+		public bool enabled;
+		public Vector3 rotationRate;
+		public Vector3 rotationRateUnbiased;
+		public Vector3 gravity = new Vector3(0, 0, -1);
+		public Vector3 userAcceleration;
+		public Quaternion attitude = Quaternion.identity;
+		public float updateInterval = 0.1f;
+	}
+
+	public static class Input
+	{
+		static readonly List<KeyCode> pendingKeys = new List<KeyCode>(), keys = new List<KeyCode>();
+		static readonly List<Touch> pendingTouches = new List<Touch>();
+		static Touch[] frameTouches = new Touch[0];
+		static readonly Gyroscope _gyro = new Gyroscope();
+		public static bool multiTouchEnabled = true;
+		public static Vector3 acceleration;
+		public static Vector3 mousePosition;
+		public static Gyroscope gyro { get { return _gyro; } }
+
+		/// Stand-in API for the host and tests: the key is down during the next frame.
+		public static void InjectKeyDown(KeyCode key) { lock (pendingKeys) pendingKeys.Add(key); }
+		/// Stand-in API for the host and tests: the touch is seen during the next frame.
+		public static void InjectTouch(TouchPhase phase, Vector2 position, int fingerId = 0)
+		{
+			lock (pendingTouches) pendingTouches.Add(new Touch { fingerId = fingerId, phase = phase, position = position, tapCount = 1, deltaTime = Time.deltaTime });
+		}
+
+		internal static void BeginFrame()
+		{
+			lock (pendingKeys) { keys.Clear(); keys.AddRange(pendingKeys); pendingKeys.Clear(); }
+			lock (pendingTouches) { frameTouches = pendingTouches.ToArray(); pendingTouches.Clear(); }
+		}
+		internal static void EndFrame() { keys.Clear(); frameTouches = new Touch[0]; }
+		internal static void Clear() { lock (pendingKeys) pendingKeys.Clear(); lock (pendingTouches) pendingTouches.Clear(); EndFrame(); }
+
+		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
+		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static int touchCount { get { return frameTouches.Length; } }
+		public static Touch GetTouch(int index) { return frameTouches[index]; }
+		public static Touch[] touches { get { return (Touch[])frameTouches.Clone(); } }
+		public static bool GetMouseButtonDown(int button) { return false; }
+		public static bool GetMouseButton(int button) { return false; }
+		public static bool GetMouseButtonUp(int button) { return false; }
+	}
+
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Menu = 319,
+		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325,
+		JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3
+	}
+
+	public static class Debug
+	{
+		public static bool isDebugBuild = true;
+		public static void Log(object message) { Console.WriteLine(message); }
+		public static void Log(object message, Object context) { Log(message); }
+		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
+		public static void LogWarning(object message, Object context) { LogWarning(message); }
+		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
+		public static void LogError(object message, Object context) { LogError(message); }
+		public static void LogException(Exception e) { Console.WriteLine("Exception: " + e); }
+		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void Break() { }
+	}
+
+	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public sealed class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public Type m_Type0, m_Type1, m_Type2;
+		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
+	}
+}
