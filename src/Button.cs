@@ -309,7 +309,7 @@ public class Button : View
 	
 	public float shadowOffsetZ{
 		set{
-			GetComponent<Renderer>().sharedMaterial.SetFloat("_XOffset", value);
+			GetComponent<Renderer>().sharedMaterial.SetFloat("_ZOffset", value);
 			_shadowOffsetZ = value;
 		}
 		get{

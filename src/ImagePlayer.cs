@@ -164,7 +164,7 @@ public class ImagePlayer : MonoBehaviour {
         if (textureList == null)
             return;
 
-        StopCoroutine("playing");
+        StopAllCoroutines();
 
         // With keepImageOnStop false, the last frame shown is replaced by the saved texture.
         if (!keepImageOnStop)

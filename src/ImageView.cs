@@ -158,7 +158,7 @@ public class ImageView : View
 			return _shadowOffsetZ;
 		}
 		set {
-			GetComponent<Renderer> ().sharedMaterial.SetFloat ("_XOffset", value);
+			GetComponent<Renderer> ().sharedMaterial.SetFloat ("_ZOffset", value);
 			_shadowOffsetZ = value;
 		}
 	}

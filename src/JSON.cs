@@ -198,7 +198,7 @@ public class JSON
         NextToken(json, ref index);
         return v4;
       case TOKEN_NULL:
-        index += 4;
+        NextToken(json, ref index);
         return null;
     }
     // Any other token, including TOKEN_NONE at end of input, fails the parse.

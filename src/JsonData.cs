@@ -414,7 +414,7 @@ public class JsonData : IEnumerable
       }
       // Newlines must be escaped because ParseString throws on a raw newline inside a string;
       // quotes are escaped so that the string stays closed.
-      result += "\"" + jd.stringValue.Replace("\n", "\\n").Replace("\"", "\\\"") + "\"";
+      result += "\"" + jd.stringValue.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\"", "\\\"") + "\"";
     }
     else if (jd.type == JsonType.NUMBER)
     {

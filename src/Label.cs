@@ -146,8 +146,8 @@ public class Label : MonoBehaviour
 		set {
 			_height = value;
 			
-			if(_width < 0) {
-				_width = 0;
+			if(_height < 0) {
+				_height = 0;
 			}
 			
 			textAnchor = textAnchor;
@@ -465,7 +465,7 @@ public class Label : MonoBehaviour
 				bool processed = false;
 				
 				if(GetComponent<Renderer>().bounds.size.x > width) {
-					if(textMesh.text[i] == ' ') {
+					if(_text[i] == ' ') {
 						textMesh.text = textMesh.text.Insert(textMesh.text.Length-1, "\n");	
 					} else {
 						bool newLineInserted = false;

@@ -143,7 +143,12 @@ public class LanLobby : MonoBehaviour {
 
 	//Server lookup implementation
 	static void ServerLookup(System.IAsyncResult ar) {
-		byte[] receivedData = udpClient.EndReceive(ar, ref remoteEnd);
+		byte[] receivedData;
+		try {
+			receivedData = udpClient.EndReceive(ar, ref remoteEnd);
+		} catch (System.Exception) {
+			return;
+		}
 		JsonData jd= JsonData.CreateFromString(Encoding.UTF8.GetString(receivedData));
 		
 		if (jd["Type"].ToString() == type) {

@@ -32,7 +32,7 @@ public class MotionEffect : MonoBehaviour
 	/// Records the start positions that Update offsets from and turns the gyroscope on; Update
 	/// reads objectPositions, so this must have run first.
 	/// </summary>
-	void OnLoad ()
+	void Start ()
 	{
 		objectPositions = new List<Vector3>();
 

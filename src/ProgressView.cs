@@ -49,12 +49,12 @@ public class ProgressView : View
 			{
 				this.meshType = MeshType.Extendable;
 				this.progressBar.meshType = MeshType.Extendable;
+				// Extendable mode shows progress through the bar's width, so the x scale left by
+				// Normal mode is cleared.
+				progressBar.transform.localScale = Vector3.one;
 			}else{
 				this.meshType = MeshType.Normal;
 				this.progressBar.meshType = MeshType.Normal;
-				// Normal mode shows progress through the bar's x scale, so leftover extendable
-				// scaling is cleared first.
-				progressBar.transform.localScale = Vector3.one;
 			}
 
             UpdateMesh(true);

@@ -406,7 +406,7 @@ public class SWAnimator : ScriptableObject
     {
       Color c = lbl.textColor;
       c.a = fromValue;
-      DoAnimation(lbl, "textColor", c, duration, easeType);
+      lbl.textColor = c;
     }
 
     AlphaFadeTo(t, toValue, duration, changeChildren, easeType);

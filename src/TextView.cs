@@ -113,10 +113,10 @@ public class TextView : MonoBehaviour
             GetComponent<Renderer>().sharedMaterial.SetVector("_Rect", new Vector4(0, -height, 0, 0));
             this.moveStartY = 0f;
             selfY = -height / 2;
-            if (textAlignment == TextAlignment.Left) {
+            if (value == TextAlignment.Left) {
                 selfX = width / 2f;
             }
-            else if (textAlignment == TextAlignment.Right) {
+            else if (value == TextAlignment.Right) {
                 selfX = -width / 2f;
             }
             GetComponent<BoxCollider>().center = new Vector2(selfX, selfY);
@@ -600,7 +600,7 @@ public class TextView : MonoBehaviour
         var pos = (Vector2)characterPositions[tempCurIndex];
         
         if (-pos.y > height) {
-            scrollOffset = -pos.y- height + lineHeight / _size;
+            scrollOffset = -pos.y- height + lineHeight * _size;
         }
         
         float offset_ = charSpacing * _size / 2;
@@ -694,8 +694,8 @@ public class TextView : MonoBehaviour
                 colors[colorsMaxIndex++] = co;
                 colors[colorsMaxIndex++] = co;
                 firstLine = false;
-                nowEndPos.y -= (lineHeight + lineSpacing) * _size;
-                nowPos.y -= (lineHeight + lineSpacing) * _size;
+                nowEndPos.y -= lineHeight * _size + lineSpacing;
+                nowPos.y -= lineHeight * _size + lineSpacing;
             }
 			
             maxIndex = triangles.Length - 12;

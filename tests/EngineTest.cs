@@ -44,7 +44,20 @@ public abstract class EngineTest : IDisposable
 		AndroidJavaObject.calls.Clear();
 		lock (PaidBillingServer.paidSongs) PaidBillingServer.paidSongs.Clear();
 		SWMain.locked = false;
-		typeof(SWMain).GetField("created", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		// A fresh app start: the classes' one-time setup and static caches as a new process has them.
+		SetStatic(typeof(SWMain), "created", false);
+		SetStatic(typeof(TextureCache), "_textureCacheData", null);
+		SetStatic(typeof(AppPrefs), "filePath", AppPath.documentPath + "/AppPrefs.json");
+		SetStatic(typeof(AppPrefs), "_jd", null);
+		SetStatic(typeof(Language), "isInited", false);
+		SetStatic(typeof(Language), "langJsonData", null);
+		SetStatic(typeof(Language), "_currentLanguage", null);
+		SetStatic(typeof(MiStatInterfaceBridge), "miStatInterface", null);
+	}
+
+	protected static void SetStatic(Type type, string field, object value)
+	{
+		type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
 	}
 
 	public virtual void Dispose()

@@ -90,6 +90,7 @@ namespace UnityEngine
 			lock (posted) posted.Clear();
 			quitRequested = false;
 			Input.Clear();
+			Time.Reset();
 		}
 
 		// ---- Engine bookkeeping ----
@@ -194,7 +195,10 @@ namespace UnityEngine
 			{
 				if (c.stack.Count == 0) { c.done = true; return; }
 				var top = c.stack.Peek();
-				if (!top.MoveNext()) { c.stack.Pop(); continue; }
+				bool more;
+				try { more = top.MoveNext(); }
+				catch (Exception e) { Debug.LogException(e); c.done = true; return; }
+				if (!more) { c.stack.Pop(); continue; }
 				if (c.done) return;
 				var y = top.Current;
 				if (y is IEnumerator nested && !(y is WWW)) { c.stack.Push(nested); continue; }

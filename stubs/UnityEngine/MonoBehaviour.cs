@@ -60,10 +60,12 @@ namespace UnityEngine
 			var ms = FindMethods(GetType(), name);
 			var m = ms.FirstOrDefault(x => x.GetParameters().Length == args.Length);
 			if (m == null) return;
-			object result;
-			try { result = m.Invoke(this, args.Length == 0 ? null : args); }
-			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
-			if (result is IEnumerator routine) StartCoroutine(routine);
+			// As in Unity, an exception in a message the engine sends is logged and the frame goes on.
+			try
+			{
+				if (m.Invoke(this, args.Length == 0 ? null : args) is IEnumerator routine) StartCoroutine(routine);
+			}
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 		}
 
 		internal override void OnBecameActive()

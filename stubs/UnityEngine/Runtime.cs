@@ -7,10 +7,11 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		public static float time { get; private set; }
+		static double now, real;
+		public static float time { get { return (float)now; } }
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get { return deltaTime; } }
-		public static float realtimeSinceStartup { get; private set; }
+		public static float realtimeSinceStartup { get { return (float)real; } }
 		public static float timeSinceLevelLoad { get { return time; } }
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
@@ -18,10 +19,11 @@ namespace UnityEngine
 		internal static void Advance(float dt)
 		{
 			deltaTime = dt * timeScale;
-			time += deltaTime;
-			realtimeSinceStartup += dt;
+			now += deltaTime;
+			real += dt;
 			frameCount++;
 		}
+		internal static void Reset() { now = real = 0; deltaTime = 0; frameCount = 0; timeScale = 1f; }
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -40,7 +42,8 @@ namespace UnityEngine
 	{
 		public bool enabled;
 		public Vector3 rotationRate;
-		public Vector3 rotationRateUnbiased;
+		// Read-only in Unity; the stand-in device has no bias, so it reads the rate tests set.
+		public Vector3 rotationRateUnbiased { get { return rotationRate; } }
 		public Vector3 gravity = new Vector3(0, 0, -1);
 		public Vector3 userAcceleration;
 		public Quaternion attitude = Quaternion.identity;
