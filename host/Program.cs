@@ -9,6 +9,9 @@ using UnityEngine;
 
 public static class Host
 {
+	// Text typed on the open keyboard: TextView reads it while the keyboard shows, so done follows a frame later.
+	static TouchScreenKeyboard typed;
+
 	public static void Main()
 	{
 		Console.OutputEncoding = System.Text.Encoding.UTF8;
@@ -34,6 +37,7 @@ public static class Host
 			var now = clock.Elapsed.TotalSeconds;
 			EngineLoop.Step((float)Math.Max(now - last, 0.001));
 			last = now;
+			if (typed != null) { typed.done = true; typed = null; }
 			if (printAt >= 0 && now >= printAt)
 			{
 				Console.WriteLine(Describe());
@@ -47,8 +51,8 @@ public static class Host
 	{
 		if (TouchScreenKeyboard.visible)
 		{
-			TouchScreenKeyboard.current.text = line;
-			TouchScreenKeyboard.current.done = true;
+			typed = TouchScreenKeyboard.current;
+			typed.text = line;
 			return;
 		}
 		var words = line.Split(new[] { ' ' }, 2);

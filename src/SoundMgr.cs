@@ -180,6 +180,7 @@ public class SoundMgr : MonoBehaviour {
 	
 	// 음원을 가져와 loop, track에 있는 조건대로 재생하는 함수
 	public static AudioClip PlaySoundClip(AudioClip soundClip, bool loop = false, string track = "") {
+		StopSoundTrack(track);
 		AudioSource audioSource = GetAudioSourceFromTrack(track);
 		// Calls without a track always get a new AudioSource, which RemoveSound destroys later.
 		if(audioSource == null){
@@ -211,6 +212,7 @@ public class SoundMgr : MonoBehaviour {
 	
 	// 음원을 설정해 soundClip에 있는 음원을 재생하는 함수
 	static AudioClip PlaySoundClip2(AudioClip soundClip, bool loop = false, string soundPath = "", string track = "") {
+		StopSoundTrack(track);
 		AudioSource audioSource = GetAudioSourceFromTrack(track);
 		if(audioSource == null){
 			audioSource = sharedSoundMgr.gameObject.AddComponent<AudioSource>();

@@ -202,8 +202,8 @@ public class TextField : MonoBehaviour
             }
             BoxCollider collider = gameObject.GetComponent<BoxCollider>();
             collider.size = new Vector3(value, collider.size.y, 0);
-            textAnchor = textAnchor;
             _width = value;
+            textAnchor = textAnchor;
         }
     }
 
@@ -221,8 +221,8 @@ public class TextField : MonoBehaviour
             }
             BoxCollider collider = gameObject.GetComponent<BoxCollider>();
             collider.size = new Vector3(collider.size.x, value, 0);
-            textAnchor = textAnchor;
             _height = value;
+            textAnchor = textAnchor;
         }
     }
     [HideInInspector]
@@ -624,14 +624,15 @@ public class TextField : MonoBehaviour
     void FitArea()
     {
         TextMesh tm = this._textMesh;
-        tm.text = _text;
+        string shown = currentText;
+        tm.text = shown;
 
         if (GetComponent<Renderer>().bounds.size.x > width * transform.lossyScale.x || (GetComponent<Renderer>().bounds.size.y > ((height + 10f) * transform.lossyScale.y) && trimTextWhenOverflow))
         {
             tm.text = string.Empty;
-            for (int i = 0; i < _text.Length; i++)
+            for (int i = 0; i < shown.Length; i++)
             {
-                tm.text += _text[i];
+                tm.text += shown[i];
                 bool isNewLineTrimmed = false;
                 if (GetComponent<Renderer>().bounds.size.x > width * transform.lossyScale.x)
                 {
@@ -650,7 +651,7 @@ public class TextField : MonoBehaviour
                     }
                     else
                     {
-                        if (tm.text[i] == ' ')
+                        if (shown[i] == ' ')
                         {
                             tm.text = tm.text.Insert(tm.text.Length - 1, "\n");
                         }

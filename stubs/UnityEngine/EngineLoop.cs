@@ -27,7 +27,7 @@ namespace UnityEngine
 		/// True once Application.Quit was called.
 		public static bool quitRequested;
 
-		/// Runs one frame of dt seconds: Start, Update, invokes, coroutines, tweens, LateUpdate, end of frame, Destroy.
+		/// Runs one frame of dt seconds: Start, Update, tweens, invokes, coroutines, LateUpdate, end of frame, Destroy.
 		public static void Step(float dt = 1f / 60f)
 		{
 			Time.Advance(dt);
@@ -36,9 +36,10 @@ namespace UnityEngine
 			RunStarts();
 			foreach (var b in behaviours.ToList()) if (b.enableCalled && !b.destroyed) b.CallMessage("FixedUpdate");
 			foreach (var b in behaviours.ToList()) if (b.enableCalled && !b.destroyed) b.CallMessage("Update");
+			// Tweens update in their library's own Update, so before coroutines resume.
+			foreach (var u in updaters.ToList()) u();
 			RunInvokes();
 			ResumeCoroutines(false);
-			foreach (var u in updaters.ToList()) u();
 			RunLoads();
 			foreach (var b in behaviours.ToList()) if (b.enableCalled && !b.destroyed) b.CallMessage("LateUpdate");
 			ResumeCoroutines(true);
