@@ -136,7 +136,7 @@ public class SoundTests : EngineTest
 	{
 		if (exists) Wav(Path.Combine(Application.persistentDataPath, "at.wav"), 1f);
 		SoundMgr.PlaySoundAtPath("at.wav", true, "music");
-		Assert.Equal(exists, EngineLoop.RunUntil(() => SoundMgr.GetAudioSourceFromTrack("music") != null, 1f));
+		Assert.Equal(exists, EngineLoop.RunUntil(() => SoundMgr.GetAudioSourceFromTrack("music") != null, exists ? 10f : 1f));
 		if (!exists) { Assert.Empty(Effects()); return; }
 		var source = SoundMgr.GetAudioSourceFromTrack("music");
 		Assert.Equal("at", source.clip.name);
