@@ -10,7 +10,7 @@ public class LanLobby : MonoBehaviour {
 	
 	public static HostInfo[] hostList {
 		get {
-			return (HostInfo[])_hostList.ToArray(typeof(HostInfo));
+			lock (_hostList) return (HostInfo[])_hostList.ToArray(typeof(HostInfo));
 		}
 		
 	}
@@ -93,6 +93,8 @@ public class LanLobby : MonoBehaviour {
 	static IEnumerator ClientCheckServerIsStillAlive() {
 		while (true) {
 			ArrayList willRemoveHosts= new ArrayList();
+			// The receive thread adds to the list, so every use of it holds its lock.
+			lock (_hostList) {
 			foreach (HostInfo si in _hostList) {
 				if (GetTimeStamp()- si.aliveTime> 5) {
 					willRemoveHosts.Add(si);
@@ -100,6 +102,7 @@ public class LanLobby : MonoBehaviour {
 			}
 			foreach (HostInfo si in willRemoveHosts) {
 				_hostList.Remove(si);
+			}
 			}
 			yield return new WaitForSeconds(0.1f);
 		}
@@ -160,6 +163,7 @@ public class LanLobby : MonoBehaviour {
 			hostInfo.comment= jd["Comment"].ToString();
 			
 			hostInfo.aliveTime= GetTimeStamp();
+			lock (_hostList) {
 			foreach (HostInfo v in _hostList) {
 				if (v.ip == hostInfo.ip) {
 					v.aliveTime= GetTimeStamp();
@@ -168,6 +172,7 @@ public class LanLobby : MonoBehaviour {
 				}
 			}
 			_hostList.Add(hostInfo);
+			}
 		}
         receivingData = false;
 	}
