@@ -19,8 +19,6 @@ public class KaraokeTests : EngineTest
 	SongItemsManager songs;
 	SongItemAccessor[] items;
 
-	public KaraokeTests() { AppPrefs.DeleteAll(); }
-
 	void Start()
 	{
 		KaraokeScene.Build();

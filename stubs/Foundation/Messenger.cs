@@ -18,7 +18,6 @@ namespace Foundation.Messenging
 		static readonly Dictionary<(Type, Type), MethodInfo[]> handlers = new Dictionary<(Type, Type), MethodInfo[]>();
 
 		public static void Subscribe(object subscriber) { if (!subscribers.Contains(subscriber)) subscribers.Add(subscriber); }
-		public static void Unsubscribe(object subscriber) { subscribers.Remove(subscriber); }
 
 		public static void Publish(object message)
 		{

@@ -17,9 +17,6 @@ namespace Holoville.HOTween.Core
 		internal float elapsed;
 		internal int loops = 1;
 		internal LoopType loopType;
-		public bool isComplete { get; internal set; }
-
-		public void Kill() { HOTween.Kill(this); }
 
 		internal abstract float Length { get; }
 		internal abstract void Apply(float time);
@@ -37,7 +34,6 @@ namespace Holoville.HOTween.Core
 			float t = done ? len : elapsed - loop * len;
 			if (loopType == LoopType.Yoyo && loop % 2 == 1) t = len - t;
 			Apply(t);
-			if (done) isComplete = true;
 			return done;
 		}
 	}

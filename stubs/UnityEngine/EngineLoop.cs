@@ -148,10 +148,6 @@ namespace UnityEngine
 		{
 			invokes.RemoveAll(i => i.owner == (object)owner && (name == null || i.name == name));
 		}
-		internal static bool IsInvoking(MonoBehaviour owner, string name)
-		{
-			return invokes.Any(i => i.owner == (object)owner && (name == null || i.name == name));
-		}
 		static void RunInvokes()
 		{
 			foreach (var i in invokes.ToList())
@@ -165,7 +161,7 @@ namespace UnityEngine
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
 		{
-			var c = new Coroutine { owner = owner, methodName = name, routine = routine };
+			var c = new Coroutine { owner = owner, methodName = name };
 			if (routine == null) { c.done = true; return c; }
 			c.stack.Push(routine);
 			Advance(c);
@@ -175,14 +171,6 @@ namespace UnityEngine
 		internal static void StopCoroutines(MonoBehaviour owner, string name)
 		{
 			foreach (var c in coroutines.Where(c => c.owner == (object)owner && (name == null || c.methodName == name)).ToList())
-			{
-				c.done = true;
-				coroutines.Remove(c);
-			}
-		}
-		internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (var c in coroutines.Where(c => c.owner == (object)owner && c.routine == routine).ToList())
 			{
 				c.done = true;
 				coroutines.Remove(c);

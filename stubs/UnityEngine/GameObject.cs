@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.GameObject: components, activation (Awake/OnEnable deferred while inactive),
-// [RequireComponent], SendMessage/BroadcastMessage, Find over live active objects, prefab assets.
+// [RequireComponent], SendMessage, Find over live active objects, prefab assets.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,10 +20,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { MarkInScene(); }
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (var t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool detached)
 		{
 			this.name = name;
@@ -46,9 +42,6 @@ namespace UnityEngine
 		{
 			get { return !destroyed && inScene && selfActive && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); }
 		}
-		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-		public bool isStatic;
-		public Scene scene { get { return default(Scene); } }
 
 		public void SetActive(bool value)
 		{
@@ -106,11 +99,8 @@ namespace UnityEngine
 		}
 		public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
 		public Component[] GetComponents(Type type) { return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
-		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
-		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			var list = new List<Component>();
@@ -123,17 +113,6 @@ namespace UnityEngine
 			list.AddRange(go.GetComponents(type));
 			foreach (Transform child in go._transform.children) Collect(child.gameObject, type, includeInactive, list);
 		}
-		public T GetComponentInParent<T>()
-		{
-			for (var t = _transform; t != null; t = t.parent)
-			{
-				var c = t.gameObject.GetComponent<T>();
-				if (c != null) return c;
-			}
-			return default(T);
-		}
-
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -146,19 +125,6 @@ namespace UnityEngine
 				if (c is MonoBehaviour mb && !c.destroyed) received |= mb.ReceiveMessage(methodName, value, true);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform child in _transform.children.ToList())
-				if (child.gameObject.activeInHierarchy) child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (var t = _transform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
 		}
 
 		public static GameObject Find(string name)
@@ -179,21 +145,6 @@ namespace UnityEngine
 				if (go.name == name && go.activeInHierarchy) return go;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return EngineLoop.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
-		}
-
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			var go = new GameObject(type.ToString());
-			go.AddComponent<MeshFilter>().sharedMesh = Mesh.Quad();
-			go.AddComponent<MeshRenderer>();
-			go.AddComponent<BoxCollider>();
-			return go;
-		}
 
 		internal override void DestroyNow()
 		{
@@ -205,10 +156,5 @@ namespace UnityEngine
 			destroyed = true;
 			EngineLoop.Unregister(this);
 		}
-	}
-
-	public struct Scene
-	{
-		public string name { get { return Application.loadedLevelName; } }
 	}
 }

@@ -8,8 +8,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
-
 	public class Object
 	{
 		static int nextId;
@@ -18,9 +16,7 @@ namespace UnityEngine
 		internal bool dontDestroyOnLoad;
 		string _name = "";
 		public virtual string name { get { return _name; } set { _name = value; } }
-		public HideFlags hideFlags;
 
-		public int GetInstanceID() { return id; }
 		public override int GetHashCode() { return id; }
 		public override bool Equals(object other) { return other is Object o ? this == o : (other == null && destroyed); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
@@ -73,13 +69,6 @@ namespace UnityEngine
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			var clone = Instantiate(original);
-			var t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return clone;
-		}
 		public static Object Instantiate(Object original)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -169,5 +158,4 @@ namespace UnityEngine
 
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 	public enum Space { World = 0, Self = 1 }
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 }

@@ -10,10 +10,7 @@ namespace UnityEngine
 		static double now, real;
 		public static float time { get { return (float)now; } }
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get { return deltaTime; } }
 		public static float realtimeSinceStartup { get { return (float)real; } }
-		public static float timeSinceLevelLoad { get { return time; } }
-		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
 		public static int frameCount { get; private set; }
 		internal static void Advance(float dt)
@@ -30,11 +27,7 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -44,10 +37,6 @@ namespace UnityEngine
 		public Vector3 rotationRate;
 		// Read-only in Unity; the stand-in device has no bias, so it reads the rate tests set.
 		public Vector3 rotationRateUnbiased { get { return rotationRate; } }
-		public Vector3 gravity = new Vector3(0, 0, -1);
-		public Vector3 userAcceleration;
-		public Quaternion attitude = Quaternion.identity;
-		public float updateInterval = 0.1f;
 	}
 
 	public static class Input
@@ -57,16 +46,14 @@ namespace UnityEngine
 		static Touch[] frameTouches = new Touch[0];
 		static readonly Gyroscope _gyro = new Gyroscope();
 		public static bool multiTouchEnabled = true;
-		public static Vector3 acceleration;
-		public static Vector3 mousePosition;
 		public static Gyroscope gyro { get { return _gyro; } }
 
 		/// Stand-in API for the host and tests: the key is down during the next frame.
 		public static void InjectKeyDown(KeyCode key) { lock (pendingKeys) pendingKeys.Add(key); }
 		/// Stand-in API for the host and tests: the touch is seen during the next frame.
-		public static void InjectTouch(TouchPhase phase, Vector2 position, int fingerId = 0)
+		public static void InjectTouch(TouchPhase phase, Vector2 position)
 		{
-			lock (pendingTouches) pendingTouches.Add(new Touch { fingerId = fingerId, phase = phase, position = position, tapCount = 1, deltaTime = Time.deltaTime });
+			lock (pendingTouches) pendingTouches.Add(new Touch { phase = phase, position = position });
 		}
 
 		internal static void BeginFrame()
@@ -78,14 +65,8 @@ namespace UnityEngine
 		internal static void Clear() { lock (pendingKeys) pendingKeys.Clear(); lock (pendingTouches) pendingTouches.Clear(); EndFrame(); }
 
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
-		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static int touchCount { get { return frameTouches.Length; } }
 		public static Touch GetTouch(int index) { return frameTouches[index]; }
-		public static Touch[] touches { get { return (Touch[])frameTouches.Clone(); } }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
 	}
 
 	public enum KeyCode
@@ -100,25 +81,15 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild = true;
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception e) { Console.WriteLine("Exception: " + e); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void Break() { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -126,7 +97,5 @@ namespace UnityEngine
 	{
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Random: seeded xorshift128 generator; Range(int,int) excludes max, Range(float,float) and value include both ends.
+// Stand-in for Unity's Random: seeded xorshift128 generator; Range(int,int) excludes max.
 using System;
 
 namespace UnityEngine
@@ -17,9 +17,6 @@ namespace UnityEngine
 			s3 = s2 * 1812433253u + 1u;
 		}
 
-		[Obsolete("Deprecated. Use InitState() function instead.")]
-		public static int seed { get => (int)s0; set => InitState(value); }
-
 		static uint Next()
 		{
 			uint t = s0 ^ (s0 << 11);
@@ -28,9 +25,6 @@ namespace UnityEngine
 			return s3;
 		}
 
-		public static float value => (Next() & 0x7FFFFFu) / (float)0x7FFFFF;
-
-		public static float Range(float min, float max) => min + (max - min) * value;
 		public static int Range(int min, int max)
 		{
 			if (min == max) return min;

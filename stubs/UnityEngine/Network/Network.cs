@@ -21,25 +21,18 @@ namespace UnityEngine
 	public struct NetworkPlayer
 	{
 		readonly int index;
-		readonly string ip;
-		readonly int portNumber;
-		internal NetworkPlayer(int index, string ip, int port) { this.index = index; this.ip = ip; portNumber = port; }
-		public string ipAddress { get { return ip; } }
-		public int port { get { return portNumber; } }
+		internal NetworkPlayer(int index) { this.index = index; }
 		public override string ToString() { return index.ToString(); }
 	}
 
 	public struct NetworkMessageInfo
 	{
-		internal NetworkMessageInfo(NetworkPlayer sender, double timestamp, NetworkView view) { this.sender = sender; this.timestamp = timestamp; networkView = view; }
+		internal NetworkMessageInfo(NetworkPlayer sender) { this.sender = sender; }
 		public NetworkPlayer sender { get; }
-		public double timestamp { get; }
-		public NetworkView networkView { get; }
 	}
 
 	public static class Network
 	{
-		static int serverPort;
 		public static string incomingPassword = "";
 		public static NetworkPeerType peerType { get; private set; }
 		public static bool isServer { get { return peerType == NetworkPeerType.Server; } }
@@ -47,21 +40,18 @@ namespace UnityEngine
 		public static NetworkPlayer[] connections { get { return new NetworkPlayer[0]; } }
 		public static NetworkPlayer player
 		{
-			get { return new NetworkPlayer(isServer ? 0 : isClient ? 1 : -1, "127.0.0.1", isServer ? serverPort : 0); }
+			get { return new NetworkPlayer(isServer ? 0 : isClient ? 1 : -1); }
 		}
-		public static double time { get { return Time.realtimeSinceStartup; } }
 
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
 		{
 			if (peerType != NetworkPeerType.Disconnected) return NetworkConnectionError.AlreadyConnectedToAnotherServer;
 			peerType = NetworkPeerType.Server;
-			serverPort = listenPort;
 			Debug.Log("Network: server on port " + listenPort + (useNat ? " (NAT)" : ""));
 			EngineLoop.Post(() => { if (isServer) Notify("OnServerInitialized", null); });
 			return NetworkConnectionError.NoError;
 		}
 
-		public static NetworkConnectionError Connect(string IP, int remotePort) { return Connect(IP, remotePort, ""); }
 		public static NetworkConnectionError Connect(string IP, int remotePort, string password)
 		{
 			if (string.IsNullOrEmpty(IP)) return NetworkConnectionError.EmptyConnectTarget;

@@ -14,7 +14,7 @@ namespace UnityEngine
 			if (!Network.isServer && !Network.isClient) { Debug.LogError("Can't send RPC function since no connection was started."); return; }
 			if (mode == RPCMode.Others || mode == RPCMode.OthersBuffered || (mode == RPCMode.Server && !Network.isServer)) return;
 			args = args ?? new object[0];
-			var info = new NetworkMessageInfo(Network.player, Network.time, this);
+			var info = new NetworkMessageInfo(Network.player);
 			foreach (var mb in gameObject.GetComponents<MonoBehaviour>())
 			{
 				var m = MonoBehaviour.FindMethods(mb.GetType(), name).FirstOrDefault(x => x.IsDefined(typeof(RPCAttribute), true)

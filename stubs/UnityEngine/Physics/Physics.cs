@@ -24,7 +24,7 @@ namespace UnityEngine
 					if (c is Collider col && col.enabled && !col.destroyed && col.Hit(ray, out d) && d <= maxDistance && (!found || d < hitInfo.distance))
 					{
 						found = true;
-						hitInfo = new RaycastHit { collider = col, distance = d, point = ray.GetPoint(d) };
+						hitInfo = new RaycastHit { collider = col, distance = d };
 					}
 				}
 			}
@@ -35,7 +35,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 point { get; internal set; }
 		public float distance { get; internal set; }
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
@@ -44,18 +43,11 @@ namespace UnityEngine
 	{
 		bool m_Enabled = true;
 		internal bool fitted;
-		public bool isTrigger;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
 		// The collider's box in the object's local space; false when it has none (a MeshCollider without a mesh).
 		internal virtual bool LocalBox(out Bounds box) { box = default(Bounds); return false; }
 		internal virtual void Fit(Bounds meshBounds) { }
-
-		// World axis-aligned box around the local box's corners.
-		public Bounds bounds
-		{
-			get { Bounds local; return LocalBox(out local) ? Mesh.WorldBounds(transform, local) : new Bounds(transform.position, Vector3.zero); }
-		}
 
 		// Entry distance along the ray; as in Unity, a ray starting inside the collider does not hit it.
 		internal virtual bool Hit(Ray ray, out float distance)

@@ -18,22 +18,19 @@ namespace UnityEngine
 					if (c is Collider2D col && col.enabled && !col.destroyed && col.OverlapPoint(origin)
 						&& (best == null || col.transform.position.z < best.transform.position.z)) best = col;
 			}
-			return new RaycastHit2D { collider = best, point = origin };
+			return new RaycastHit2D { collider = best };
 		}
 	}
 
 	public struct RaycastHit2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Vector2 point { get; internal set; }
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public class Collider2D : Behaviour
 	{
 		internal bool fitted;
-		public bool isTrigger;
 		public Vector2 offset;
 
 		// Whether the world point lies in the shape, tested in the object's local plane.
@@ -89,31 +86,19 @@ namespace UnityEngine
 
 	public class Rigidbody2D : Component
 	{
-		public float mass = 1f, drag, angularDrag = 0.05f, gravityScale = 1f, angularVelocity;
-		public bool isKinematic, fixedAngle;
-		public Vector2 velocity;
+		public float mass = 1f, drag, angularDrag = 0.05f, gravityScale = 1f;
 		// No simulation: forces are accepted and not applied.
-		public void AddForce(Vector2 force) { }
 		public void AddForceAtPosition(Vector2 force, Vector2 position) { }
 	}
 
-	public class Joint2D : Behaviour
-	{
-		public Rigidbody2D connectedBody;
-	}
+	public class Joint2D : Behaviour { }
 
 	public class AnchoredJoint2D : Joint2D
 	{
 		public Vector2 anchor, connectedAnchor;
 	}
 
-	public class DistanceJoint2D : AnchoredJoint2D
-	{
-		public float distance = 1f;
-	}
+	public class DistanceJoint2D : AnchoredJoint2D { }
 
-	public class SpringJoint2D : AnchoredJoint2D
-	{
-		public float distance = 1f, frequency = 1f, dampingRatio;
-	}
+	public class SpringJoint2D : AnchoredJoint2D { }
 }

@@ -1,20 +1,17 @@
 // Stand-in for UnityEngine.Screen and SleepTimeout: the screen size (1920x1080 by default; the host and
-// tests change it with Unity's own Screen.SetResolution), dpi and sleepTimeout as stored values.
+// tests change it with Unity's own Screen.SetResolution) and sleepTimeout as a stored value.
 namespace UnityEngine
 {
 	public static class Screen
 	{
 		public static int width { get; private set; } = 1920;
 		public static int height { get; private set; } = 1080;
-		public static bool fullScreen = true;
-		public static float dpi = 160f;
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
 			Screen.width = width;
 			Screen.height = height;
-			fullScreen = fullscreen;
 		}
 	}
 

@@ -9,13 +9,8 @@ namespace UnityEngine
 
 	public struct CharacterInfo
 	{
-		public int index, size;
-		public FontStyle style;
 		public int advance, minX, maxX, minY, maxY;
 		public Vector2 uvBottomLeft, uvBottomRight, uvTopLeft, uvTopRight;
-		public int glyphWidth { get { return maxX - minX; } }
-		public int glyphHeight { get { return maxY - minY; } }
-		public int bearing { get { return minX; } }
 	}
 
 	public sealed class Font : Object
@@ -28,11 +23,9 @@ namespace UnityEngine
 		readonly Dictionary<(char, int, FontStyle), int> atlas = new Dictionary<(char, int, FontStyle), int>();
 		public Material material;
 		public int fontSize = 13;
-		public bool dynamic { get { return true; } }
 
 		public static event Action<Font> textureRebuilt;
 
-		public Font() : this("") { }
 		public Font(string name)
 		{
 			this.name = name;
@@ -41,11 +34,7 @@ namespace UnityEngine
 
 		int Size(int size) { return size > 0 ? size : fontSize; }
 
-		public bool HasCharacter(char c) { return true; }
-
 		// Puts the glyphs in the atlas; when some were new the atlas is rebuilt and textureRebuilt is raised, as in Unity.
-		public void RequestCharactersInTexture(string characters) { RequestCharactersInTexture(characters, 0, FontStyle.Normal); }
-		public void RequestCharactersInTexture(string characters, int size) { RequestCharactersInTexture(characters, size, FontStyle.Normal); }
 		public void RequestCharactersInTexture(string characters, int size, FontStyle style)
 		{
 			bool added = false;
@@ -57,14 +46,12 @@ namespace UnityEngine
 			if (added) textureRebuilt?.Invoke(this);
 		}
 
-		public bool GetCharacterInfo(char ch, out CharacterInfo info) { return GetCharacterInfo(ch, out info, 0, FontStyle.Normal); }
-		public bool GetCharacterInfo(char ch, out CharacterInfo info, int size) { return GetCharacterInfo(ch, out info, size, FontStyle.Normal); }
 		// Like Unity, only glyphs already requested into the atlas are found.
 		public bool GetCharacterInfo(char ch, out CharacterInfo info, int size, FontStyle style)
 		{
 			int cell;
 			if (!atlas.TryGetValue((ch, Size(size), style), out cell)) { info = default(CharacterInfo); return false; }
-			info = Metrics(ch, Size(size), style);
+			info = Metrics(ch, Size(size));
 			cell %= Cells * Cells;
 			float x0 = (cell % Cells) / (float)Cells, y1 = 1f - (cell / Cells) / (float)Cells, d = 1f / Cells;
 			info.uvBottomLeft = new Vector2(x0, y1 - d);
@@ -75,9 +62,9 @@ namespace UnityEngine
 		}
 
 		// The monospace metrics in pixels at a size; white space has an empty glyph but the same advance.
-		internal static CharacterInfo Metrics(char ch, int size, FontStyle style)
+		internal static CharacterInfo Metrics(char ch, int size)
 		{
-			var info = new CharacterInfo { index = ch, size = size, style = style, advance = (int)Math.Round(0.6 * size) };
+			var info = new CharacterInfo { advance = (int)Math.Round(0.6 * size) };
 			if (!char.IsWhiteSpace(ch))
 			{
 				info.maxX = info.advance;
@@ -86,7 +73,7 @@ namespace UnityEngine
 			}
 			return info;
 		}
-		internal int Advance(char ch, int size) { return Metrics(ch, Size(size), FontStyle.Normal).advance; }
+		internal int Advance(char ch, int size) { return Metrics(ch, Size(size)).advance; }
 		internal int LineSize(int size) { return Size(size); }
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Material and Shader: a shader reference and named properties (floats, vectors,
-// colours, textures with scale/offset) stored and readable; Shader.Find gives one instance per name.
+// colours, textures with scale) stored and readable; Shader.Find gives one instance per name.
 using System;
 using System.Collections.Generic;
 
@@ -9,24 +9,14 @@ namespace UnityEngine
 	{
 		Shader _shader;
 		Dictionary<string, object> props = new Dictionary<string, object> { { "_Color", Color.white }, { "_MainTex", null } };
-		public int renderQueue = 2000;
 
 		public Material(Shader shader) { _shader = shader; }
-		public Material(Material source)
-		{
-			_shader = source._shader;
-			props = new Dictionary<string, object>(source.props);
-			renderQueue = source.renderQueue;
-			name = source.name;
-		}
 
 		public Shader shader { get { return _shader; } set { _shader = value; } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 
-		public bool HasProperty(string name) { return props.ContainsKey(name); }
 		public void SetFloat(string name, float value) { props[name] = value; }
 		public float GetFloat(string name) { return props.TryGetValue(name, out var v) && v is float f ? f : 0f; }
 		public void SetVector(string name, Vector4 value) { props[name] = value; }
@@ -47,8 +37,6 @@ namespace UnityEngine
 		public Texture GetTexture(string name) { return props.TryGetValue(name, out var v) ? v as Texture : null; }
 		public void SetTextureScale(string name, Vector2 value) { props[name + "#scale"] = value; }
 		public Vector2 GetTextureScale(string name) { return props.TryGetValue(name + "#scale", out var v) ? (Vector2)v : Vector2.one; }
-		public void SetTextureOffset(string name, Vector2 value) { props[name + "#offset"] = value; }
-		public Vector2 GetTextureOffset(string name) { return props.TryGetValue(name + "#offset", out var v) ? (Vector2)v : Vector2.zero; }
 	}
 
 	public sealed class Shader : Object

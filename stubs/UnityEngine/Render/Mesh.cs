@@ -11,14 +11,12 @@ namespace UnityEngine
 		int[] _triangles = new int[0];
 		Color[] _colors = new Color[0];
 		Bounds _bounds;
-		internal bool dynamic;
 
 		public Vector3[] vertices { get { return (Vector3[])_vertices.Clone(); } set { _vertices = Copy(value); RecalculateBounds(); } }
 		public Vector2[] uv { get { return (Vector2[])_uv.Clone(); } set { _uv = Copy(value); } }
 		public int[] triangles { get { return (int[])_triangles.Clone(); } set { _triangles = Copy(value); } }
 		public Color[] colors { get { return (Color[])_colors.Clone(); } set { _colors = Copy(value); } }
 		public Bounds bounds { get { return _bounds; } set { _bounds = value; } }
-		public int vertexCount { get { return _vertices.Length; } }
 
 		static T[] Copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
 
@@ -29,24 +27,7 @@ namespace UnityEngine
 			foreach (var v in _vertices) b.Encapsulate(v);
 			_bounds = b;
 		}
-		public void MarkDynamic() { dynamic = true; }
-		public void Clear()
-		{
-			_vertices = new Vector3[0]; _uv = new Vector2[0]; _triangles = new int[0]; _colors = new Color[0];
-			_bounds = new Bounds();
-		}
-
-		// The unit quad of GameObject.CreatePrimitive, laid out as Unity's built-in one.
-		internal static Mesh Quad()
-		{
-			return new Mesh
-			{
-				name = "Quad",
-				vertices = new[] { new Vector3(-0.5f, -0.5f, 0), new Vector3(0.5f, -0.5f, 0), new Vector3(-0.5f, 0.5f, 0), new Vector3(0.5f, 0.5f, 0) },
-				uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) },
-				triangles = new[] { 0, 3, 1, 3, 0, 2 },
-			};
-		}
+		public void MarkDynamic() { }
 
 		// World axis-aligned box of a local box under a transform (its eight corners through TransformPoint).
 		internal static Bounds WorldBounds(Transform t, Bounds local)
@@ -63,6 +44,6 @@ namespace UnityEngine
 	{
 		Mesh _mesh;
 		public Mesh sharedMesh { get { return _mesh; } set { _mesh = value; } }
-		public Mesh mesh { get { if (_mesh == null) _mesh = new Mesh(); return _mesh; } set { _mesh = value; } }
+		public Mesh mesh { set { _mesh = value; } }
 	}
 }

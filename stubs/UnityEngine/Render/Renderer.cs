@@ -1,30 +1,14 @@
-// Stand-in for UnityEngine.Renderer and MeshRenderer: enabled and materials as stored state; bounds are the
+// Stand-in for UnityEngine.Renderer and MeshRenderer: enabled and sharedMaterial as stored state; bounds are the
 // world box of the MeshFilter's mesh, or of a TextMesh's text measured with the stand-in font's metrics.
-using System;
-
 namespace UnityEngine
 {
 	public class Renderer : Component
 	{
 		bool _enabled = true;
 		Material _sharedMaterial;
-		[NonSerialized] Material instance;
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
 
 		public bool enabled { get { return _enabled; } set { _enabled = value; } }
 		public Material sharedMaterial { get { return _sharedMaterial; } set { _sharedMaterial = value; } }
-		// Like Unity, the first read makes this renderer its own copy of the shared material.
-		public Material material
-		{
-			get
-			{
-				if (_sharedMaterial != null && !ReferenceEquals(_sharedMaterial, instance))
-					_sharedMaterial = instance = new Material(_sharedMaterial) { name = _sharedMaterial.name + " (Instance)" };
-				return _sharedMaterial;
-			}
-			set { _sharedMaterial = instance = value; }
-		}
 
 		public Bounds bounds
 		{

@@ -6,14 +6,11 @@ namespace UnityEngine
 {
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14 }
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 
 	public class Texture : Object
 	{
 		internal int w, h;
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-		public FilterMode filterMode = FilterMode.Bilinear;
-		public int anisoLevel = 1;
 		public int width { get { return w; } }
 		public int height { get { return h; } }
 	}
@@ -21,24 +18,19 @@ namespace UnityEngine
 	public sealed class Texture2D : Texture
 	{
 		Color32[] pixels;
-		TextureFormat _format;
-		bool mipmap;
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
-			Reset(width, height, format, mipmap);
+			Reset(width, height);
 		}
 
-		void Reset(int width, int height, TextureFormat format, bool mipmap)
+		void Reset(int width, int height)
 		{
 			if (width < 0 || height < 0) throw new ArgumentException("Texture has out of range width / height");
-			w = width; h = height; _format = format; this.mipmap = mipmap;
+			w = width; h = height;
 			pixels = new Color32[width * height];
 		}
-
-		public TextureFormat format { get { return _format; } }
-		public int mipmapCount { get { return mipmap ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(w, h)), 2)) : 1; } }
 
 		int Wrap(int v, int size)
 		{
@@ -50,15 +42,6 @@ namespace UnityEngine
 
 		public void SetPixel(int x, int y, Color color) { if (pixels.Length > 0) pixels[Index(x, y)] = color; }
 		public Color GetPixel(int x, int y) { return pixels.Length > 0 ? pixels[Index(x, y)] : new Color32(); }
-		public Color[] GetPixels() { return GetPixels(0, 0, w, h); }
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			Check(x, y, blockWidth, blockHeight);
-			var result = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++) result[j * blockWidth + i] = pixels[(y + j) * w + x + i];
-			return result;
-		}
 		public void SetPixels(Color[] colors) { SetPixels(0, 0, w, h, colors); }
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
 		{
@@ -79,10 +62,6 @@ namespace UnityEngine
 		}
 
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-		public bool Resize(int width, int height) { Reset(width, height, _format, mipmap); return true; }
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { Reset(width, height, format, hasMipMap); return true; }
 
 		// There is no screen: the read area is filled with clear pixels, as an empty frame.
 		public void ReadPixels(Rect source, int destX, int destY)
@@ -91,7 +70,6 @@ namespace UnityEngine
 				for (int i = 0; i < (int)source.width; i++)
 					if (destX + i >= 0 && destX + i < w && destY + j >= 0 && destY + j < h) pixels[(destY + j) * w + destX + i] = new Color32();
 		}
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { ReadPixels(source, destX, destY); }
 
 		public byte[] EncodeToPNG() { return Png.Encode(pixels, w, h); }
 
@@ -104,11 +82,11 @@ namespace UnityEngine
 			var decoded = Png.Decode(data, out width, out height);
 			if (decoded == null)
 			{
-				Reset(8, 8, TextureFormat.ARGB32, mipmap);
+				Reset(8, 8);
 				for (int i = 0; i < pixels.Length; i++) pixels[i] = new Color32(255, 0, 0, 255);
 				return false;
 			}
-			Reset(width, height, TextureFormat.ARGB32, mipmap);
+			Reset(width, height);
 			pixels = decoded;
 			return true;
 		}
@@ -119,14 +97,12 @@ namespace UnityEngine
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 		public Rect textureRect { get { return rect; } }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; }
 		Sprite() { }
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
-			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture == null ? "" : texture.name };
+			return new Sprite { texture = texture, rect = rect, name = texture == null ? "" : texture.name };
 		}
 	}
 }

@@ -30,11 +30,9 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static string version { get { return "1.0.0"; } }
 		public static int targetFrameRate = -1;
-		public static bool runInBackground;
 		public static string persistentDataPath { get { return Folder("Persistent"); } }
 		public static string temporaryCachePath { get { return Folder("Cache"); } }
 		public static string streamingAssetsPath { get { return Folder("StreamingAssets"); } }
-		public static string dataPath { get { return Folder("Data"); } }
 		static string Folder(string name) { return Directory.CreateDirectory(Path.Combine(runDataFolder, name)).FullName; }
 
 		// Build indices in the order levels were first loaded.
@@ -49,7 +47,6 @@ namespace UnityEngine
 			}
 		}
 		public static void LoadLevel(string name) { EngineLoop.LoadScene(name, false, false); }
-		public static void LoadLevelAdditive(string name) { EngineLoop.LoadScene(name, true, false); }
 		public static AsyncOperation LoadLevelAsync(string name) { return EngineLoop.LoadScene(name, false, true); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return EngineLoop.LoadScene(name, true, true); }
 

@@ -7,15 +7,12 @@ namespace UnityEngine
 {
 	public class AudioClip : Object
 	{
-		int _samples, _channels = 1, _frequency = 44100;
-		public int samples { get { return _samples; } }
-		public int channels { get { return _channels; } }
-		public int frequency { get { return _frequency; } }
+		int _samples, _frequency = 44100;
 		public float length { get { return _frequency > 0 ? (float)_samples / _frequency : 0f; } }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
-			return new AudioClip { name = name, _samples = lengthSamples, _channels = channels, _frequency = frequency };
+			return new AudioClip { name = name, _samples = lengthSamples, _frequency = frequency };
 		}
 
 		// A clip from a .wav (RIFF header), .ogg (Vorbis header and last page's granule) or .mp3 (128 kbit/s estimate) file.
@@ -66,19 +63,18 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f, panStereo, spatialBlend, minDistance = 1f, maxDistance = 500f, dopplerLevel = 1f;
-		public bool loop, mute, playOnAwake = true;
-		public int priority = 128;
+		public float volume = 1f, pitch = 1f, panStereo;
+		public bool loop, playOnAwake = true;
 		// Playback: from `offset` seconds into the clip at game time `startTime` (later than now while delayed).
-		[NonSerialized] bool playing, paused;
-		[NonSerialized] float startTime, offset, oneShotEnd = -1f;
+		[NonSerialized] bool playing;
+		[NonSerialized] float startTime, offset;
 
-		float Position() { return paused ? offset : offset + Mathf.Max(0f, Time.time - startTime) * pitch; }
+		float Position() { return offset + Mathf.Max(0f, Time.time - startTime) * pitch; }
 		bool Finished() { return clip == null || (!loop && Position() >= clip.length); }
 
 		public bool isPlaying
 		{
-			get { return isActiveAndEnabled && ((playing && !paused && !Finished()) || Time.time < oneShotEnd); }
+			get { return isActiveAndEnabled && playing && !Finished(); }
 		}
 		public float time
 		{
@@ -89,32 +85,21 @@ namespace UnityEngine
 			}
 			set
 			{
-				if (playing && !paused) startTime = Mathf.Max(Time.time, startTime);
+				if (playing) startTime = Mathf.Max(Time.time, startTime);
 				offset = value;
 			}
 		}
 
 		public void Play()
 		{
-			playing = true; paused = false; offset = 0f; startTime = Time.time;
+			playing = true; offset = 0f; startTime = Time.time;
 		}
 		public void PlayDelayed(float delay) { Play(); startTime = Time.time + Mathf.Max(0f, delay); }
-		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-			if (clip != null) oneShotEnd = Mathf.Max(oneShotEnd, Time.time + clip.length);
-		}
-		public void Stop() { playing = false; paused = false; offset = 0f; oneShotEnd = -1f; }
-		public void Pause() { if (playing && !paused) { offset = Position(); paused = true; } }
-		public void UnPause() { if (paused) { paused = false; startTime = Time.time; } }
+		public void Stop() { playing = false; offset = 0f; }
 
 		internal override void OnBecameActive() { if (playOnAwake && clip != null) Play(); }
 		internal override void OnBecameInactive() { Stop(); }
 	}
 
-	public class AudioListener : Behaviour
-	{
-		public static float volume = 1f;
-		public static bool pause;
-	}
+	public class AudioListener : Behaviour { }
 }

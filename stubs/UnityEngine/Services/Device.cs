@@ -41,8 +41,7 @@ namespace UnityEngine
 		public string text { get; set; }
 		public bool done { get; set; }
 		public bool wasCanceled { get; set; }
-		bool closed;
-		public bool active { get { return !closed && !done && !wasCanceled; } set { closed = !value; } }
+		public bool active { get { return !done && !wasCanceled; } }
 
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default, bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")
 		{

@@ -12,18 +12,12 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		byte[] data = new byte[0];
-		public TextAsset() { }
-		public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(string name, byte[] data) { this.name = name; this.data = data; }
-		public byte[] bytes { get { return data; } }
 		public string text { get { return Resources.DecodeText(data); } }
-		public override string ToString() { return text; }
 	}
 
 	public class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-		public static ScriptableObject CreateInstance(string className) { return CreateInstance(Resources.FindType(className)); }
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			if (type == null || !typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract) return null;

@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW : IDisposable
+	public class WWW
 	{
 		static readonly HttpClient client = new HttpClient();
 		readonly string _url;
@@ -22,7 +22,6 @@ namespace UnityEngine
 		bool bundleTried;
 
 		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			_url = url;
@@ -62,12 +61,8 @@ namespace UnityEngine
 			});
 		}
 
-		public string url { get { return _url; } }
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
 		public string error { get { return _error; } }
-		public byte[] bytes { get { return data; } }
-		public string text { get { return Resources.DecodeText(data); } }
 
 		public Texture2D texture
 		{
@@ -98,19 +93,12 @@ namespace UnityEngine
 				return bundle;
 			}
 		}
-
-		public void Dispose() { }
 	}
 
 	public class WWWForm
 	{
 		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public Dictionary<string, string> headers
-		{
-			get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
-		}
 		public byte[] data
 		{
 			get { return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value)))); }
