@@ -43,6 +43,15 @@ public class ScrollTests : EngineTest
 
 	Vector3 Pos { get { return content.localPosition; } }
 
+	// The 400x300 "TouchArea" box that ScrollView and TableView find in front of their content.
+	static void AddTouchArea(GameObject root)
+	{
+		var area = new GameObject("TouchArea");
+		area.transform.parent = root.transform;
+		area.transform.localPosition = new Vector3(0, 0, -10);
+		area.AddComponent<BoxCollider>().size = new Vector3(400, 300, 1);
+	}
+
 	// A ScrollView as a scene has it: a 400x300 "TouchArea" box in front of the "ScrollAbleObject"
 	// with its TouchMove; Inspector fields set before the objects wake.
 	ScrollView Scroll(ControlType type, Vector2 size, Action<ScrollView> inspector = null)
@@ -54,10 +63,7 @@ public class ScrollTests : EngineTest
 		var sv = root.AddComponent<ScrollView>();
 		sv.target = target.gameObject;
 		sv.pageChangeEvent = "OnPage";
-		var area = new GameObject("TouchArea");
-		area.transform.parent = root.transform;
-		area.transform.localPosition = new Vector3(0, 0, -10);
-		area.AddComponent<BoxCollider>().size = new Vector3(400, 300, 1);
+		AddTouchArea(root);
 		content = new GameObject("ScrollAbleObject").transform;
 		content.parent = root.transform;
 		content.gameObject.AddComponent<TouchMove>().controlType = type;
@@ -271,10 +277,7 @@ public class ScrollTests : EngineTest
 		tv.rowCount = 20;
 		tv.target = target.gameObject;
 		tv.rowSetupMethod = "SetupRow";
-		var area = new GameObject("TouchArea");
-		area.transform.parent = root.transform;
-		area.transform.localPosition = new Vector3(0, 0, -10);
-		area.AddComponent<BoxCollider>().size = new Vector3(400, 300, 1);
+		AddTouchArea(root);
 		var cell = new GameObject("TableViewCell").AddComponent<TableViewCell>();
 		cell.anchorPoint = new Vector2(0.5f, 1);
 		cell.width = 400;

@@ -34,14 +34,14 @@ namespace UnityEngine
 			Input.BeginFrame();
 			RunPosted();
 			RunStarts();
-			foreach (var b in behaviours.ToList()) if (b.enableCalled && !b.destroyed) b.CallMessage("FixedUpdate");
-			foreach (var b in behaviours.ToList()) if (b.enableCalled && !b.destroyed) b.CallMessage("Update");
+			SendToBehaviours("FixedUpdate");
+			SendToBehaviours("Update");
 			// Tweens update in their library's own Update, so before coroutines resume.
 			foreach (var u in updaters.ToList()) u();
 			RunInvokes();
 			ResumeCoroutines(false);
 			RunLoads();
-			foreach (var b in behaviours.ToList()) if (b.enableCalled && !b.destroyed) b.CallMessage("LateUpdate");
+			SendToBehaviours("LateUpdate");
 			ResumeCoroutines(true);
 			RunDestroys();
 			Input.EndFrame();
@@ -80,7 +80,7 @@ namespace UnityEngine
 		/// The app goes to the background (true) or comes back (false): OnApplicationPause to every behaviour.
 		public static void ApplicationPause(bool paused)
 		{
-			foreach (var b in behaviours.ToList()) if (!b.destroyed) b.CallMessage("OnApplicationPause", paused);
+			SendToBehaviours("OnApplicationPause", paused);
 		}
 
 		/// Destroys every object and clears the loop's state, for a fresh start.
@@ -99,6 +99,11 @@ namespace UnityEngine
 		internal static void Register(GameObject go) { objects.Add(go); }
 		internal static void Unregister(GameObject go) { objects.Remove(go); }
 		internal static IEnumerable<GameObject> SceneObjects() { return objects.Where(o => !o.destroyed).ToList(); }
+		// The message to every enabled behaviour on an active object, as the engine sends its own.
+		static void SendToBehaviours(string message, params object[] args)
+		{
+			foreach (var b in behaviours.ToList()) if (b.enableCalled && !b.destroyed) b.CallMessage(message, args);
+		}
 		internal static void AddBehaviour(MonoBehaviour b) { if (!behaviours.Contains(b)) behaviours.Add(b); }
 		internal static void RemoveBehaviour(MonoBehaviour b) { behaviours.Remove(b); }
 
@@ -249,7 +254,7 @@ namespace UnityEngine
 			loadedLevel = name;
 			scenes[name]();
 			op.done = true;
-			foreach (var b in behaviours.ToList()) b.CallMessage("OnLevelWasLoaded", Application.loadedLevel);
+			SendToBehaviours("OnLevelWasLoaded", Application.loadedLevel);
 		}
 	}
 }
