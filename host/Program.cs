@@ -68,6 +68,8 @@ public static class Host
 			if (words.Length < 2 || !KaraokeScene.Tap(words[1])) Console.WriteLine("no button " + (words.Length < 2 ? "" : words[1]));
 			break;
 		case "swipe": KaraokeScene.Swipe(words.Length > 1 && words[1] == "left"); break;
+		case "pause": EngineLoop.ApplicationPause(true); break;
+		case "resume": EngineLoop.ApplicationPause(false); break;
 		default: Console.WriteLine("unknown input: " + line); break;
 		}
 	}

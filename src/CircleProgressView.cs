@@ -119,10 +119,14 @@ public class CircleProgressView : View
 		}
 		
 		for (int i=0; i < slice*progress; i++) {
-			vertices [i + 1] = new Vector3 (reverse * Mathf.Sin (i * 2 * Mathf.PI / (slice)) * width / 2, 
-			                                Mathf.Cos (i * 2 * Mathf.PI / (slice)) * height / 2, 0);
-			uv [i + 1] = new Vector2 (0.5f + Mathf.Sin (i * 2 * Mathf.PI / (slice)) / 2, 
-				                      0.5f + Mathf.Cos (i * 2 * Mathf.PI / (slice)) / 2);
+			// Both rim vertices of the slice; the last one ends at progress * 360 degrees.
+			for (int j = i; j <= i + 1; j++) {
+				float angle = Mathf.Min (j, slice * progress) * 2 * Mathf.PI / (slice);
+				vertices [j % slice + 1] = new Vector3 (reverse * Mathf.Sin (angle) * width / 2, 
+				                                        Mathf.Cos (angle) * height / 2, 0);
+				uv [j % slice + 1] = new Vector2 (0.5f + Mathf.Sin (angle) / 2, 
+				                                  0.5f + Mathf.Cos (angle) / 2);
+			}
 		
 			triangles [i * 3] = 0;
 			triangles [i * 3 + 1] = (i + 1) % (slice) + 1;

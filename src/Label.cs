@@ -135,7 +135,7 @@ public class Label : MonoBehaviour
 			
 			if(GetComponent<Collider>() && autoResizeText) {
 				FitSize(GetComponent<BoxCollider>().size);
-			} else {
+			} else if(fitArea) {
 				FitArea();
 			}
 		}
@@ -154,7 +154,7 @@ public class Label : MonoBehaviour
 				
 			if(GetComponent<Collider>() && autoResizeText) {
 				FitSize(GetComponent<BoxCollider>().size);
-			} else {
+			} else if(fitArea) {
 				FitArea();
 			}
 		}

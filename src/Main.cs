@@ -316,6 +316,7 @@ public class Main : StateBehaviour
 
 	void QRPanelEnabled_Exit()
 	{
+		uiAccessor.QRButton.highlighted = false;
 		if (uiAccessor.QRPanel.gameObject.activeSelf)
 		{
 			HideQRPanel();

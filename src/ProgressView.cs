@@ -55,10 +55,14 @@ public class ProgressView : View
 			}else{
 				this.meshType = MeshType.Normal;
 				this.progressBar.meshType = MeshType.Normal;
+				// Normal mode crops the full width by its x scale.
+				progressBar.width = maxWidth;
 			}
 
             UpdateMesh(true);
 			progressBar.UpdateMesh();
+			// The bar shows the current progress in the new mode.
+			progress = progress;
 		}
 	}
 

@@ -21,8 +21,8 @@ public class Slider : ProgressView {
 			return base.progress;
 		}
 		set {
-			slideButton.transform.localPosition = new UnityEngine.Vector3(- width / 2 + value * width, 0, -5);
 			base.progress = value;
+			slideButton.transform.localPosition = new UnityEngine.Vector3(- width / 2 + base.progress * width, 0, -5);
 		}
 	}
 	

@@ -68,10 +68,10 @@ public class TableView : UnityEngine.MonoBehaviour {
     public void ReloadData() {
         if (autosetCellPosition) {
             Button bu = tableViewCell.GetComponent<Button>();
-            tableViewCell.transform.localPosition = new UnityEngine.Vector3(touchArea.transform.localPosition.x + touchArea.center.x, touchArea.transform.localPosition.y + touchArea.center.y + touchArea.size.y / 2 - gap / 2 + (bu.height) * (1 - bu.anchorPoint.y), tableViewCell.transform.localPosition.z);
+            tableViewCell.transform.localPosition = new UnityEngine.Vector3(touchArea.transform.localPosition.x + touchArea.center.x, touchArea.transform.localPosition.y + touchArea.center.y + touchArea.size.y / 2 - gap / 2 - (bu.height) * (1 - bu.anchorPoint.y), tableViewCell.transform.localPosition.z);
         } else {
             Button bu = tableViewCell.GetComponent<Button>();
-            yOffset = touchArea.transform.localPosition.y + touchArea.center.y + touchArea.size.y / 2 - gap / 2 + (bu.height) * (1 - bu.anchorPoint.y) - tableViewCell.transform.localPosition.y;
+            yOffset = touchArea.transform.localPosition.y + touchArea.center.y + touchArea.size.y / 2 - gap / 2 - (bu.height) * (1 - bu.anchorPoint.y) - tableViewCell.transform.localPosition.y;
         }
         if (UnityEngine.Application.isPlaying) {
             tableViewCell.SetActive(false);

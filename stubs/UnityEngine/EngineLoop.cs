@@ -251,10 +251,10 @@ namespace UnityEngine
 			if (!additive)
 				foreach (var go in objects.ToList())
 					if (go.transform.parent == null && !go.dontDestroyOnLoad && !go.destroyed) go.DestroyNow();
-			loadedLevel = name;
+			// An additive load adds to the current level, whose name stays.
+			if (!additive) loadedLevel = name;
 			scenes[name]();
 			op.done = true;
-			SendToBehaviours("OnLevelWasLoaded", Application.loadedLevel);
 		}
 	}
 }

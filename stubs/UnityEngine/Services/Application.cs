@@ -1,20 +1,14 @@
 // Stand-in for UnityEngine.Application: the run's data folders, reachability, language, version,
 // level loading through the frame loop, OpenURL and Quit (logged). Also NetworkReachability and SystemLanguage.
 using System;
-using System.Collections.Generic;
 using System.IO;
+using System.Net.NetworkInformation;
 
 namespace UnityEngine
 {
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
-	public enum SystemLanguage
-	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
-		Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
-		Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
-		Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
-	}
+	public enum SystemLanguage { Chinese, English, French, German, Japanese }
 
 	public static class Application
 	{
@@ -23,7 +17,13 @@ namespace UnityEngine
 		public static string runDataFolder = Path.Combine(AppContext.BaseDirectory, "RunData");
 		/// The last URL passed to OpenURL.
 		public static string lastOpenedURL;
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		/// Answered from the machine (NotReachable when no interface but loopback is up) until code sets it.
+		static NetworkReachability? reachability;
+		public static NetworkReachability internetReachability
+		{
+			get { return reachability ?? (NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable); }
+			set { reachability = value; }
+		}
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
 		// ---- Unity's API ----
@@ -35,17 +35,7 @@ namespace UnityEngine
 		public static string streamingAssetsPath { get { return Folder("StreamingAssets"); } }
 		static string Folder(string name) { return Directory.CreateDirectory(Path.Combine(runDataFolder, name)).FullName; }
 
-		// Build indices in the order levels were first loaded.
-		static readonly List<string> levels = new List<string>();
 		public static string loadedLevelName { get { return EngineLoop.loadedLevel; } }
-		public static int loadedLevel
-		{
-			get
-			{
-				if (!levels.Contains(EngineLoop.loadedLevel)) levels.Add(EngineLoop.loadedLevel);
-				return levels.IndexOf(EngineLoop.loadedLevel);
-			}
-		}
 		public static void LoadLevel(string name) { EngineLoop.LoadScene(name, false, false); }
 		public static AsyncOperation LoadLevelAsync(string name) { return EngineLoop.LoadScene(name, false, true); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return EngineLoop.LoadScene(name, true, true); }
