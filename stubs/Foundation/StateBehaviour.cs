@@ -10,10 +10,9 @@ namespace Foundation
 
 	public class StateBehaviour : MonoBehaviour
 	{
-		[NonSerialized] Type stateType;
 		[NonSerialized] Enum current;
 
-		protected void Initialize<TEnum>() where TEnum : struct, Enum { stateType = typeof(TEnum); }
+		protected void Initialize<TEnum>() where TEnum : struct, Enum { }
 
 		public Enum GetState() { return current; }
 
@@ -22,7 +21,6 @@ namespace Foundation
 		// At once; the new state is current before its Enter runs, so a Safe change to it from Enter does nothing.
 		public void ChangeState(Enum state, StateTransition transition)
 		{
-			if (stateType == null) throw new InvalidOperationException("States have not been configured, call Initialize first");
 			if (transition == StateTransition.Safe && Equals(state, current)) return;
 			if (current != null) CallMessage(current + "_Exit");
 			current = state;

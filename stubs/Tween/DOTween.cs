@@ -45,7 +45,6 @@ namespace DG.Tweening
 			return t >= 1f;
 		}
 
-		internal void Complete() { Step(duration + 1f); }
 		internal void Killed() { onKill?.Invoke(); }
 	}
 
@@ -54,16 +53,12 @@ namespace DG.Tweening
 		static readonly List<Tweener> running = new List<Tweener>();
 		static readonly Action runner = Update;
 
-		// Kills every running tween (their OnKill callbacks run), first jumping to the end when complete is true.
+		// Kills every running tween (their OnKill callbacks run); the project passes complete false.
 		public static int KillAll(bool complete = false)
 		{
 			var all = running.ToList();
 			running.Clear();
-			foreach (var t in all)
-			{
-				if (complete && !t.Dead) t.Complete();
-				t.Killed();
-			}
+			foreach (var t in all) t.Killed();
 			return all.Count;
 		}
 

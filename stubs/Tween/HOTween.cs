@@ -16,7 +16,6 @@ namespace Holoville.HOTween.Core
 	{
 		internal float elapsed;
 		internal int loops = 1;
-		internal LoopType loopType;
 
 		internal abstract float Length { get; }
 		internal abstract void Apply(float time);
@@ -32,7 +31,6 @@ namespace Holoville.HOTween.Core
 			bool done = len <= 0 || (loops >= 0 && elapsed >= len * loops - 1e-6f);
 			int loop = done ? Math.Max(loops, 1) - 1 : (int)(elapsed / len);
 			float t = done ? len : elapsed - loop * len;
-			if (loopType == LoopType.Yoyo && loop % 2 == 1) t = len - t;
 			Apply(t);
 			return done;
 		}
@@ -41,7 +39,7 @@ namespace Holoville.HOTween.Core
 
 namespace Holoville.HOTween
 {
-	public enum LoopType { Restart, Yoyo }
+	public enum LoopType { Restart }
 
 	// Same member order as the project's AnimatorEaseType, which is cast to it.
 	public enum EaseType
@@ -72,8 +70,7 @@ namespace Holoville.HOTween
 	public class SequenceParms
 	{
 		internal int loops = 1;
-		internal LoopType loopType;
-		public SequenceParms Loops(int loops, LoopType loopType) { this.loops = loops; this.loopType = loopType; return this; }
+		public SequenceParms Loops(int loops, LoopType loopType) { this.loops = loops; return this; }
 	}
 
 	public class Tweener : ABSTweenComponent
@@ -180,7 +177,7 @@ namespace Holoville.HOTween
 	{
 		readonly List<Tweener> items = new List<Tweener>();
 
-		public Sequence(SequenceParms parms) { loops = parms.loops; loopType = parms.loopType; }
+		public Sequence(SequenceParms parms) { loops = parms.loops; }
 
 		public float Append(Tweener tw)
 		{

@@ -29,7 +29,6 @@ namespace UniRx
 
 			public IDisposable Subscribe(IObserver<string> observer)
 			{
-				var subscription = new Subscription();
 				Task.Run(async () =>
 				{
 					Action deliver;
@@ -53,16 +52,10 @@ namespace UniRx
 						var error = new WWWErrorException(e.Message, e);
 						deliver = () => observer.OnError(error);
 					}
-					EngineLoop.Post(() => { if (!subscription.disposed) deliver(); });
+					EngineLoop.Post(deliver);
 				});
-				return subscription;
+				return null;
 			}
-		}
-
-		class Subscription : IDisposable
-		{
-			public volatile bool disposed;
-			public void Dispose() { disposed = true; }
 		}
 	}
 

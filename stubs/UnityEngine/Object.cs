@@ -38,8 +38,7 @@ namespace UnityEngine
 			if (IsNull(obj)) return;
 			EngineLoop.ScheduleDestroy(obj, t);
 		}
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+		public static void DestroyImmediate(Object obj)
 		{
 			if (IsNull(obj)) return;
 			obj.DestroyNow();

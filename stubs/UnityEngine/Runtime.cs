@@ -23,7 +23,7 @@ namespace UnityEngine
 		internal static void Reset() { now = real = 0; deltaTime = 0; frameCount = 0; timeScale = 1f; }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended = 3, Canceled }
 
 	public struct Touch
 	{
@@ -71,12 +71,9 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Menu = 319,
-		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325,
-		JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3
+		Escape = 27, P = 112,
+		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+		JoystickButton0 = 330
 	}
 
 	public static class Debug

@@ -9,11 +9,11 @@ using System.Net.Sockets;
 
 namespace UnityEngine
 {
-	public enum RPCMode { Server = 0, Others = 1, All = 2, OthersBuffered = 5, AllBuffered = 6 }
+	public enum RPCMode { Server = 0, All = 2 }
 	public enum NetworkStateSynchronization { Off = 0, ReliableDeltaCompressed = 1, Unreliable = 2 }
 	public enum NetworkDisconnection { Disconnected = 19, LostConnection = 20 }
 	public enum NetworkConnectionError { NoError = 0, AlreadyConnectedToAnotherServer = -1, EmptyConnectTarget = -4 }
-	public enum NetworkPeerType { Disconnected = 0, Server = 1, Client = 2, Connecting = 3 }
+	public enum NetworkPeerType { Disconnected = 0, Server = 1, Client = 2 }
 
 	[AttributeUsage(AttributeTargets.Method)]
 	public sealed class RPCAttribute : Attribute { }
@@ -62,8 +62,7 @@ namespace UnityEngine
 			return NetworkConnectionError.NoError;
 		}
 
-		public static void Disconnect() { Disconnect(200); }
-		public static void Disconnect(int timeout)
+		public static void Disconnect()
 		{
 			if (peerType == NetworkPeerType.Disconnected) return;
 			Notify("OnDisconnectedFromServer", NetworkDisconnection.Disconnected);

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.NetworkView: RPC calls the named [RPC] method on its own object's scripts when the
-// mode includes this process (All, AllBuffered; Server on the server), adding a NetworkMessageInfo when the method takes one.
+// mode includes this process (All; Server on the server), adding a NetworkMessageInfo when the method takes one.
 using System.Linq;
 using System.Reflection;
 
@@ -12,7 +12,7 @@ namespace UnityEngine
 		public void RPC(string name, RPCMode mode, params object[] args)
 		{
 			if (!Network.isServer && !Network.isClient) { Debug.LogError("Can't send RPC function since no connection was started."); return; }
-			if (mode == RPCMode.Others || mode == RPCMode.OthersBuffered || (mode == RPCMode.Server && !Network.isServer)) return;
+			if (mode == RPCMode.Server && !Network.isServer) return;
 			args = args ?? new object[0];
 			var info = new NetworkMessageInfo(Network.player);
 			foreach (var mb in gameObject.GetComponents<MonoBehaviour>())

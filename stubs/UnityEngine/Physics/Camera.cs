@@ -6,8 +6,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-	public enum TransparencySortMode { Default = 0, Perspective = 1, Orthographic = 2, CustomAxis = 3 }
+	public enum CameraClearFlags { Skybox = 1, Color = 2 }
+	public enum TransparencySortMode { Orthographic = 2 }
 
 	public sealed class Camera : Behaviour
 	{

@@ -29,7 +29,7 @@ namespace UnityEngine
 		public Font(string name)
 		{
 			this.name = name;
-			material = new Material(Shader.Find("GUI/Text Shader")) { name = "Font Material", mainTexture = new Texture2D(256, 256, TextureFormat.Alpha8, false) { name = "Font Texture" } };
+			material = new Material(Shader.Find("GUI/Text Shader")) { name = "Font Material", mainTexture = new Texture2D(256, 256) { name = "Font Texture" } };
 		}
 
 		int Size(int size) { return size > 0 ? size : fontSize; }

@@ -1,5 +1,5 @@
-// Stand-in for the PNG codec behind Unity's Texture2D.EncodeToPNG/LoadImage: writes 8-bit RGBA; reads
-// non-interlaced grey, RGB, palette, grey+alpha and RGBA images (1-16 bit, all five row filters, tRNS).
+// Stand-in for the PNG codec behind Unity's Texture2D.EncodeToPNG/LoadImage: writes and reads
+// non-interlaced 8-bit RGBA images (all five row filters).
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -78,7 +78,6 @@ namespace UnityEngine
 			if (d == null || d.Length < 8) return null;
 			for (int i = 0; i < 8; i++) if (d[i] != Signature[i]) return null;
 			int depth = 0, colorType = 0, interlace = 0;
-			byte[] palette = null, trns = null;
 			var idat = new MemoryStream();
 			for (int pos = 8; pos + 8 <= d.Length;)
 			{
@@ -87,16 +86,12 @@ namespace UnityEngine
 				int data = pos + 8;
 				if (data + len > d.Length) return null;
 				if (type == "IHDR") { w = (int)BE(d, data); h = (int)BE(d, data + 4); depth = d[data + 8]; colorType = d[data + 9]; interlace = d[data + 12]; }
-				else if (type == "PLTE") palette = Slice(d, data, len);
-				else if (type == "tRNS") trns = Slice(d, data, len);
 				else if (type == "IDAT") idat.Write(d, data, len);
 				else if (type == "IEND") break;
 				pos = data + len + 4;
 			}
-			int channels = colorType == 0 || colorType == 3 ? 1 : colorType == 2 ? 3 : colorType == 4 ? 2 : colorType == 6 ? 4 : 0;
-			if (w <= 0 || h <= 0 || channels == 0 || interlace != 0 || (depth != 1 && depth != 2 && depth != 4 && depth != 8 && depth != 16)) return null;
-			if (colorType == 3 && palette == null) return null;
-			int bpp = Math.Max(1, channels * depth / 8), stride = (w * channels * depth + 7) / 8;
+			if (w <= 0 || h <= 0 || colorType != 6 || interlace != 0 || depth != 8) return null;
+			int bpp = 4, stride = w * bpp;
 			var raw = new byte[(stride + 1) * h];
 			idat.Position = 0;
 			using (var zs = new ZLibStream(idat, CompressionMode.Decompress))
@@ -105,7 +100,6 @@ namespace UnityEngine
 			var pixels = new Color32[w * h];
 			var prev = new byte[stride];
 			var row = new byte[stride];
-			int max = (1 << depth) - 1;
 			for (int y = 0; y < h; y++)
 			{
 				int filter = raw[y * (stride + 1)];
@@ -124,56 +118,16 @@ namespace UnityEngine
 					}
 				}
 				for (int x = 0; x < w; x++)
-				{
-					int s0 = Sample(row, x * channels, depth), px = (h - 1 - y) * w + x;
-					int Scaled(int s) { return depth == 16 ? s >> 8 : s * 255 / max; }
-					switch (colorType)
-					{
-						case 0:
-							{
-								byte g = (byte)Scaled(s0);
-								pixels[px] = new Color32(g, g, g, (byte)(trns != null && trns.Length >= 2 && s0 == (trns[0] << 8 | trns[1]) ? 0 : 255));
-								break;
-							}
-						case 2:
-							{
-								int s1 = Sample(row, x * 3 + 1, depth), s2 = Sample(row, x * 3 + 2, depth);
-								bool key = trns != null && trns.Length >= 6 && s0 == (trns[0] << 8 | trns[1]) && s1 == (trns[2] << 8 | trns[3]) && s2 == (trns[4] << 8 | trns[5]);
-								pixels[px] = new Color32((byte)Scaled(s0), (byte)Scaled(s1), (byte)Scaled(s2), (byte)(key ? 0 : 255));
-								break;
-							}
-						case 3:
-							pixels[px] = new Color32(palette[s0 * 3], palette[s0 * 3 + 1], palette[s0 * 3 + 2], trns != null && s0 < trns.Length ? trns[s0] : (byte)255);
-							break;
-						case 4:
-							{
-								byte g = (byte)Scaled(s0);
-								pixels[px] = new Color32(g, g, g, (byte)Scaled(Sample(row, x * 2 + 1, depth)));
-								break;
-							}
-						default:
-							pixels[px] = new Color32((byte)Scaled(s0), (byte)Scaled(Sample(row, x * 4 + 1, depth)), (byte)Scaled(Sample(row, x * 4 + 2, depth)), (byte)Scaled(Sample(row, x * 4 + 3, depth)));
-							break;
-					}
-				}
+					pixels[(h - 1 - y) * w + x] = new Color32(row[x * 4], row[x * 4 + 1], row[x * 4 + 2], row[x * 4 + 3]);
 				var t = prev; prev = row; row = t;
 			}
 			return pixels;
 		}
 
-		static byte[] Slice(byte[] d, int start, int len) { var r = new byte[len]; Array.Copy(d, start, r, 0, len); return r; }
 		static int Paeth(int a, int b, int c)
 		{
 			int p = a + b - c, pa = Math.Abs(p - a), pb = Math.Abs(p - b), pc = Math.Abs(p - c);
 			return pa <= pb && pa <= pc ? a : pb <= pc ? b : c;
-		}
-		// The n-th sample of a row at the given bit depth (sub-byte samples are packed high bits first).
-		static int Sample(byte[] row, int n, int depth)
-		{
-			if (depth == 8) return row[n];
-			if (depth == 16) return row[n * 2] << 8 | row[n * 2 + 1];
-			int bit = n * depth;
-			return (row[bit >> 3] >> (8 - depth - (bit & 7))) & ((1 << depth) - 1);
 		}
 	}
 }

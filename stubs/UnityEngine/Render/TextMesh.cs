@@ -21,25 +21,22 @@ namespace UnityEngine
 		public TextAlignment alignment = TextAlignment.Left;
 		public Color color = Color.white;
 		public float lineSpacing = 1f;
-		public int tabSize = 4;
-		public bool richText = true;
-		public float offsetZ;
 
 		public string text { get { return _text; } set { _text = value ?? ""; } }
 
-		// The text's local box: each line as wide as its glyph advances (a tab is tabSize spaces), each line
+		// The text's local box: each line as wide as its glyph advances (a tab is four spaces), each line
 		// fontSize x lineSpacing high, pixels times characterSize / 10, placed by the anchor. Rich-text tags take no room.
 		internal Bounds LocalBounds()
 		{
 			var f = font ?? Font.Default;
-			string s = richText ? Tags.Replace(_text, "") : _text;
-			if (s.Length == 0) return new Bounds(new Vector3(0, 0, offsetZ), Vector3.zero);
+			string s = Tags.Replace(_text, "");
+			if (s.Length == 0) return new Bounds(Vector3.zero, Vector3.zero);
 			var lines = s.Split('\n');
 			float width = 0;
 			foreach (var line in lines)
 			{
 				float w = 0;
-				foreach (char c in line) w += c == '\t' ? tabSize * f.Advance(' ', fontSize) : f.Advance(c, fontSize);
+				foreach (char c in line) w += c == '\t' ? 4 * f.Advance(' ', fontSize) : f.Advance(c, fontSize);
 				width = Math.Max(width, w);
 			}
 			float unit = characterSize * 0.1f;
@@ -48,7 +45,7 @@ namespace UnityEngine
 			int col = (int)anchor % 3, row = (int)anchor / 3;
 			float x = col == 0 ? width / 2 : col == 1 ? 0 : -width / 2;
 			float y = row == 0 ? -height / 2 : row == 1 ? 0 : height / 2;
-			return new Bounds(new Vector3(x, y, offsetZ), new Vector3(width, height, 0));
+			return new Bounds(new Vector3(x, y, 0), new Vector3(width, height, 0));
 		}
 	}
 }

@@ -4,8 +4,8 @@ using System;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
+	public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 	public class Texture : Object
 	{
@@ -99,8 +99,7 @@ namespace UnityEngine
 		public Rect textureRect { get { return rect; } }
 		Sprite() { }
 
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
 			return new Sprite { texture = texture, rect = rect, name = texture == null ? "" : texture.name };
 		}

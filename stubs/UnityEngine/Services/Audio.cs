@@ -15,20 +15,11 @@ namespace UnityEngine
 			return new AudioClip { name = name, _samples = lengthSamples, _frequency = frequency };
 		}
 
-		// A clip from a .wav (RIFF header), .ogg (Vorbis header and last page's granule) or .mp3 (128 kbit/s estimate) file.
-		internal static AudioClip FromFile(string name, byte[] d, string ext)
+		// A clip from a .wav file (RIFF header).
+		internal static AudioClip FromFile(string name, byte[] d)
 		{
 			try
 			{
-				if (ext == ".mp3") return Create(name, (int)(d.LongLength * 8 * 44100 / 128000), 2, 44100, false);
-				if (ext == ".ogg")
-				{
-					int id = IndexOf(d, "\u0001vorbis", 0);
-					int last = d.Length - 4;
-					while (last >= 0 && IndexOf(d, "OggS", last) != last) last--;
-					if (id < 0 || last < 0) throw new FormatException("no Vorbis stream");
-					return Create(name, (int)BitConverter.ToInt64(d, last + 6), d[id + 11], BitConverter.ToInt32(d, id + 12), false);
-				}
 				if (IndexOf(d, "RIFF", 0) != 0 || IndexOf(d, "WAVE", 8) != 8) throw new FormatException("not a RIFF WAVE file");
 				int channels = 0, rate = 0, bits = 0;
 				for (int p = 12; p + 8 <= d.Length; p += 8 + ((BitConverter.ToInt32(d, p + 4) + 1) & ~1))
@@ -42,7 +33,7 @@ namespace UnityEngine
 			}
 			catch (Exception e) when (e is FormatException || e is ArgumentException)
 			{
-				Debug.LogError("AudioClip '" + name + "': can't read " + ext + " data (" + e.Message + ")");
+				Debug.LogError("AudioClip '" + name + "': can't read .wav data (" + e.Message + ")");
 				return null;
 			}
 		}

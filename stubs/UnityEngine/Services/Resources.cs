@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Resources, TextAsset and ScriptableObject: assets loaded from the files in the
-// output's Resources folder (.json/.txt/.bytes text, .png/.jpg textures, .asset JSON ScriptableObjects, audio).
+// output's Resources folder (.json/.txt/.bytes text, .png/.jpg textures, .asset JSON ScriptableObjects, .wav audio).
 using System;
 using System.IO;
 using System.Linq;
@@ -30,7 +30,7 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		static readonly string[] extensions = { ".json", ".txt", ".bytes", ".png", ".jpg", ".asset", ".wav", ".ogg", ".mp3" };
+		static readonly string[] extensions = { ".json", ".txt", ".bytes", ".png", ".jpg", ".asset", ".wav" };
 		static readonly JsonSerializerOptions fieldOptions = new JsonSerializerOptions { IncludeFields = true };
 		static string Folder { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
@@ -66,7 +66,7 @@ namespace UnityEngine
 					tex.name = name;
 					return tex;
 				case ".asset": return LoadScriptableObject(file, name, DecodeText(data));
-				case ".wav": case ".ogg": case ".mp3": return AudioClip.FromFile(name, data, ext);
+				case ".wav": return AudioClip.FromFile(name, data);
 				default: return new TextAsset(name, data);
 			}
 		}

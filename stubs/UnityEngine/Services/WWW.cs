@@ -21,14 +21,13 @@ namespace UnityEngine
 		AssetBundle bundle;
 		bool bundleTried;
 
-		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		public WWW(string url)
 		{
 			_url = url;
-			Task.Run(() => Fetch(postData, headers ?? new Dictionary<string, string>()));
+			Task.Run(Fetch);
 		}
 
-		async Task Fetch(byte[] postData, Dictionary<string, string> headers)
+		async Task Fetch()
 		{
 			byte[] result = null; string err = null;
 			try
@@ -41,11 +40,7 @@ namespace UnityEngine
 				}
 				else
 				{
-					var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, _url);
-					if (postData != null) request.Content = new ByteArrayContent(postData);
-					foreach (var h in headers)
-						if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value)) request.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
-					using (var r = await client.SendAsync(request))
+					using (var r = await client.GetAsync(_url))
 					{
 						result = await r.Content.ReadAsByteArrayAsync();
 						if (!r.IsSuccessStatusCode) err = (int)r.StatusCode + " " + r.ReasonPhrase;
@@ -79,8 +74,7 @@ namespace UnityEngine
 		{
 			if (!done || _error != null) return null;
 			var path = _url.Split('?')[0];
-			var ext = Path.GetExtension(path).ToLowerInvariant();
-			return AudioClip.FromFile(Path.GetFileNameWithoutExtension(path), data, ext == ".ogg" || ext == ".mp3" ? ext : ".wav");
+			return AudioClip.FromFile(Path.GetFileNameWithoutExtension(path), data);
 		}
 
 		public AssetBundle assetBundle
