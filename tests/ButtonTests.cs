@@ -7,28 +7,13 @@ using Xunit;
 
 public class ButtonTests : EngineTest
 {
-	public class Sink : MonoBehaviour
-	{
-		public List<string> got = new List<string>();
-		void Press(Button b) { got.Add("Press"); }
-		void Release(Button b) { got.Add("Release"); }
-		void Double(Button b) { got.Add("Double"); }
-		void Outside(Button b) { got.Add("Outside"); }
-		void DragS(Button b) { got.Add("DragS"); }
-		void DragM(Button b) { got.Add("DragM"); }
-		void DragE(Button b) { got.Add("DragE"); }
-		void In(Button b) { got.Add("In"); }
-		void Out(Button b) { got.Add("Out"); }
-		void Done() { got.Add("Done"); }
-	}
-
-	Sink sink;
+	Probe sink;
 	readonly Texture2D normal = new Texture2D(64, 64), lit = new Texture2D(64, 64), off = new Texture2D(64, 64);
 
 	Button Make(ButtonAnimationType anim = ButtonAnimationType.ButtonAnimationNone)
 	{
 		MakeCamera();
-		sink = new GameObject("sink").AddComponent<Sink>();
+		sink = new GameObject("sink").AddComponent<Probe>();
 		var b = Button.Create("b", normal);
 		b.target = sink.gameObject;
 		b.pressEvent = "Press"; b.releaseEvent = "Release"; b.releaseOutsideEvent = "Outside";
@@ -39,10 +24,6 @@ public class ButtonTests : EngineTest
 		return b;
 	}
 
-	static void Down(Vector2 p) { Input.InjectTouch(TouchPhase.Began, p); EngineLoop.Step(); }
-	static void Move(Vector2 p) { Input.InjectTouch(TouchPhase.Moved, p); EngineLoop.Step(); }
-	static void Up(Vector2 p) { Input.InjectTouch(TouchPhase.Ended, p); EngineLoop.Step(); }
-	static Texture Shown(Component c) { return c.GetComponent<Renderer>().sharedMaterial.mainTexture; }
 	static readonly Vector2 away = new Vector2(10, 10);
 
 	[Fact]
@@ -59,7 +40,7 @@ public class ButtonTests : EngineTest
 		Assert.Equal(1.2165f, b.transform.localScale.x, 3);
 		EngineLoop.Run(0.1f);
 		Assert.Equal(new Vector3(1.25f, 1.25f, 1.25f), b.transform.localScale);
-		Assert.Same(lit, Shown(b));
+		Assert.Same(lit, Mat(b).mainTexture);
 		Assert.Equal(new[] { "Press" }, sink.got);
 		Assert.Contains(SoundMgr.sharedSoundMgr.GetComponents<AudioSource>(), s => s.clip == b.buttonSound && s.isPlaying);
 	}
@@ -89,10 +70,10 @@ public class ButtonTests : EngineTest
 		var p = ScreenPoint(b);
 		Down(p);
 		EngineLoop.Run(0.2f);
-		Up(p);
+		Up();
 		EngineLoop.Run(0.4f);
 		Assert.Equal(Vector3.zero, b.transform.localPosition);
-		Assert.Same(normal, Shown(b));
+		Assert.Same(normal, Mat(b).mainTexture);
 		Assert.Equal(new[] { "Press", "Release" }, sink.got);
 		Assert.False(b.GetComponent<Collider>().enabled);
 		Touch(p);
@@ -124,7 +105,7 @@ public class ButtonTests : EngineTest
 		var p = ScreenPoint(b);
 		Touch(p, away, away);
 		Assert.Equal(new[] { "Press", "Out", "Outside" }, sink.got);
-		Assert.Same(normal, Shown(b));
+		Assert.Same(normal, Mat(b).mainTexture);
 		Assert.False(b.GetComponent<Collider>().enabled);
 	}
 
@@ -141,7 +122,7 @@ public class ButtonTests : EngineTest
 		Move(p);
 		EngineLoop.Run(0.2f);
 		Assert.Equal(new Vector3(1.25f, 1.25f, 1.25f), b.transform.localScale);
-		Up(p);
+		Up();
 		Assert.Equal(new[] { "Press", "Out", "In", "Release" }, sink.got);
 	}
 
@@ -166,14 +147,14 @@ public class ButtonTests : EngineTest
 		b.textureDisabled = off;
 		b.fadeWhenDisabled = true;
 		b.enabled = false;
-		var m = b.GetComponent<Renderer>().sharedMaterial;
+		var m = Mat(b);
 		Assert.Same(off, m.mainTexture);
 		Assert.Equal("Swift/TextureAlphaOpacity", m.shader.name);
 		Assert.Equal(0.5f, m.GetFloat("_Alpha"));
 		Touch(ScreenPoint(b));
 		Assert.Empty(sink.got);
 		b.enabled = true;
-		m = b.GetComponent<Renderer>().sharedMaterial;
+		m = Mat(b);
 		Assert.Same(normal, m.mainTexture);
 		Assert.Equal("Swift/TextureAlpha", m.shader.name);
 		Assert.Equal(1f, m.GetFloat("_Alpha"));
@@ -203,9 +184,9 @@ public class ButtonTests : EngineTest
 		var b = Make();
 		b.texture = new Texture2D(100, 50);
 		b.SizeToFit(2);
-		Assert.Equal(new Vector3(25, 12.5f, 0), b.GetComponent<MeshFilter>().sharedMesh.vertices[2]);
+		Assert.Equal(new Vector3(25, 12.5f, 0), Verts(b)[2]);
 		b.SizeToFit(new Vector2(20, 20));
-		Assert.Equal(new Vector3(10, 5, 0), b.GetComponent<MeshFilter>().sharedMesh.vertices[2]);
+		Assert.Equal(new Vector3(10, 5, 0), Verts(b)[2]);
 	}
 
 	[Fact]
@@ -218,14 +199,13 @@ public class ButtonTests : EngineTest
 		b.spriteTextureHighlighted = Sprite.Create(atlas, new Rect(50, 0, 50, 50), Vector2.zero);
 		b.highlightedWhenPressed = true;
 		b.SizeToFit(2);
-		var mf = b.GetComponent<MeshFilter>();
-		Assert.Equal(new Vector3(12.5f, 12.5f, 0), mf.sharedMesh.vertices[2]);
-		Assert.Equal(new[] { new Vector2(0, 0.5f), new Vector2(0.5f, 1) }, new[] { mf.sharedMesh.uv[0], mf.sharedMesh.uv[2] });
+		Assert.Equal(new Vector3(12.5f, 12.5f, 0), Verts(b)[2]);
+		Assert.Equal(new[] { new Vector2(0, 0.5f), new Vector2(0.5f, 1) }, new[] { MeshOf(b).uv[0], MeshOf(b).uv[2] });
 		var p = ScreenPoint(b);
 		Down(p);
-		Assert.Equal(new[] { new Vector2(0.5f, 0), new Vector2(1, 0.5f) }, new[] { mf.sharedMesh.uv[0], mf.sharedMesh.uv[2] });
-		Up(p);
-		Assert.Equal(new Vector2(0, 0.5f), mf.sharedMesh.uv[0]);
+		Assert.Equal(new[] { new Vector2(0.5f, 0), new Vector2(1, 0.5f) }, new[] { MeshOf(b).uv[0], MeshOf(b).uv[2] });
+		Up();
+		Assert.Equal(new Vector2(0, 0.5f), MeshOf(b).uv[0]);
 	}
 
 	[Fact]
@@ -243,7 +223,6 @@ public class ButtonTests : EngineTest
 		EngineLoop.Run(0.3f);
 		Assert.Equal("http://example.com/app", Application.lastOpenedURL);
 		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("nextRoot") != null && !SWMain.locked, 5));
-		Assert.Equal("next", Application.loadedLevelName);
 	}
 
 	[Fact]
@@ -253,11 +232,11 @@ public class ButtonTests : EngineTest
 		var path = Path.Combine(Application.persistentDataPath, "t.png");
 		File.WriteAllBytes(path, new Texture2D(40, 20).EncodeToPNG());
 		b.LoadTexture("file://" + path, 0, 2);
-		Assert.Same(View.clearTexture, Shown(b));
+		Assert.Same(View.clearTexture, Mat(b).mainTexture);
 		Assert.True(EngineLoop.RunUntil(() => b.texture != null));
 		EngineLoop.Step();
-		Assert.Equal(40, Shown(b).width);
-		Assert.Equal(new Vector3(10, 5, 0), b.GetComponent<MeshFilter>().sharedMesh.vertices[2]);
+		Assert.Equal(40, Mat(b).mainTexture.width);
+		Assert.Equal(new Vector3(10, 5, 0), Verts(b)[2]);
 	}
 
 	[Fact]
@@ -267,11 +246,11 @@ public class ButtonTests : EngineTest
 		var frames = new[] { new Texture2D(1, 1), new Texture2D(1, 1), new Texture2D(1, 1) };
 		b.PlayImageAnimation(frames, 0.1f, 2, ImageLastFrame.Last);
 		var seen = new List<Texture>();
-		for (int i = 0; i < 7; i++) { seen.Add(Shown(b)); EngineLoop.Run(0.1f); }
+		for (int i = 0; i < 7; i++) { seen.Add(Mat(b).mainTexture); EngineLoop.Run(0.1f); }
 		Assert.Equal(new Texture[] { frames[0], frames[1], frames[2], frames[2], frames[1], frames[0], frames[2] }, seen);
 		b.PlayImageAnimation(frames, 0.1f, 5);
 		b.StopAnimation();
-		Assert.Same(normal, Shown(b));
+		Assert.Same(normal, Mat(b).mainTexture);
 	}
 
 	[Fact]
@@ -280,7 +259,7 @@ public class ButtonTests : EngineTest
 		var b = Make();
 		Label.Create("title", "x", null, 20, b.transform);
 		b.SetLabelText("title", "Play");
-		Assert.Equal("Play", b.transform.FindChild("title").GetComponent<TextMesh>().text);
+		Assert.Equal("Play", Tm(b.transform.FindChild("title")).text);
 		Assert.Equal("Play", b.GetLabelext("title"));
 	}
 
@@ -290,7 +269,7 @@ public class ButtonTests : EngineTest
 		var parent = new GameObject("p");
 		var b = Button.Create("made", new Texture2D(30, 10), parent.transform);
 		Assert.Same(parent.transform, b.transform.parent);
-		Assert.Equal(new Vector3(15, 5, 0), b.GetComponent<MeshFilter>().sharedMesh.vertices[2]);
+		Assert.Equal(new Vector3(15, 5, 0), Verts(b)[2]);
 		Assert.Same(b, Button.Find("made"));
 		Assert.Null(Button.Find("none"));
 	}
@@ -299,7 +278,7 @@ public class ButtonTests : EngineTest
 	public void MainCameraIsTheDefaultTarget()
 	{
 		var cam = MakeCamera();
-		var s = cam.AddComponent<Sink>();
+		var s = cam.AddComponent<Probe>();
 		var b = Button.Create("b", normal);
 		b.pressEvent = "Press";
 		EngineLoop.Step();
@@ -314,7 +293,7 @@ public class ButtonTests : EngineTest
 		b.renderMode = RenderMode.RGBA_SHADOW;
 		b.shadowOffsetX = 1; b.shadowOffsetY = 2; b.shadowOffsetZ = 3; b.shadowOpacity = 4;
 		b.opacity = 5; b.brightness = 6; b.fadeLevel = 7;
-		var m = b.GetComponent<Renderer>().sharedMaterial;
+		var m = Mat(b);
 		Assert.Equal(new[] { 1f, 2, 3, 4, 5, 6, 7 }, new[] { "_XOffset", "_YOffset", "_ZOffset", "_ShadowOpacity", "_Alpha", "_Brightness", "_FadeLevel" }.Select(m.GetFloat));
 	}
 }

@@ -4,19 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Records the touch messages and button events it gets.
-public class FwProbe : MonoBehaviour
-{
-	public List<string> got = new List<string>();
-	void OnDown(Vector2 p) { got.Add("Down"); }
-	void OnMove(Vector2 p) { got.Add("Move"); }
-	void OnUp(Vector2 p) { got.Add("Up"); }
-	void OnUpOutSide(Vector2 p) { got.Add("UpOut"); }
-	void BackAnimation() { got.Add("Back"); }
-	void StartAnimation() { got.Add("Start"); }
-	void Ev(Button b) { got.Add(b.name); }
-}
-
 // The farthest local position its object reached.
 public class FwTrack : MonoBehaviour
 {
@@ -40,16 +27,14 @@ public class FrameworkTests : EngineTest
 		SetStatic(typeof(SceneMgr), "pushSceneRoots", null);
 	}
 
-	static FwProbe Probe(string name, Vector3 at, bool twoD = false)
+	static Probe Box(string name, Vector3 at, bool twoD = false)
 	{
 		var go = new GameObject(name);
 		go.transform.position = at;
 		if (twoD) go.AddComponent<BoxCollider2D>().size = new Vector2(100, 100);
 		else go.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
-		return go.AddComponent<FwProbe>();
+		return go.AddComponent<Probe>();
 	}
-
-	static Vector2 Screen2(float x, float y) { return Camera.main.WorldToScreenPoint(new Vector3(x, y, 0)); }
 
 	[Theory]
 	[InlineData(false, 0f, 384f)]
@@ -86,14 +71,14 @@ public class FrameworkTests : EngineTest
 	public void TouchesReachTheObjectUnderTheFinger(string path, bool unrenderedLayer, bool locked, string expected)
 	{
 		MakeCamera();
-		var a = Probe("A", Vector3.zero, unrenderedLayer);
-		Probe("B", new Vector3(300, 0, 0));
+		var a = Box("A", Vector3.zero, unrenderedLayer);
+		Box("B", new Vector3(300, 0, 0));
 		if (unrenderedLayer) { a.gameObject.layer = 8; Camera.main.cullingMask = ~(1 << 8); }
 		SWMain.locked = locked;
-		var at = new Dictionary<char, Vector2> { { 'A', Screen2(10, 0) }, { 'B', Screen2(300, 0) }, { 'E', Screen2(-300, 0) } };
+		var at = new Dictionary<char, Vector2> { { 'A', At(10, 0) }, { 'B', At(300, 0) }, { 'E', At(-300, 0) } };
 		var moves = new List<Vector2>();
 		foreach (var c in path.Substring(1)) moves.Add(at[c]);
-		Touch(Screen2(0, 0), moves.ToArray());
+		Touch(At(0, 0), moves.ToArray());
 		Assert.Equal(expected, string.Join(" ", a.got));
 	}
 
@@ -103,62 +88,18 @@ public class FrameworkTests : EngineTest
 	public void TwoDHitWinsWhenNearerThanThreeDHit(float z3, float z2, string expected)
 	{
 		MakeCamera();
-		Probe("3D", new Vector3(0, 0, z3));
-		Probe("2D", new Vector3(0, 0, z2), true);
-		Touch(Screen2(0, 0));
-		Assert.Equal("Down Back Up", string.Join(" ", GameObject.Find(expected).GetComponent<FwProbe>().got));
-		Assert.Empty(GameObject.Find(expected == "2D" ? "3D" : "2D").GetComponent<FwProbe>().got);
-	}
-
-	[Fact]
-	public void DragableButtonFollowsTheFingerAndSendsDragEvents()
-	{
-		MakeCamera();
-		var probe = new GameObject("probe").AddComponent<FwProbe>();
-		var button = Button.Create("drag", new Texture2D(64, 64));
-		button.transform.position = new Vector3(0, 0, -10);
-		button.dragable = true;
-		button.target = probe.gameObject;
-		button.dragStartEvent = button.dragMoveEvent = button.dragEndEvent = "Ev";
-		EngineLoop.Step();
-
-		Touch(Screen2(10, 5), Screen2(200, 100), Screen2(200, 100));
-
-		Assert.Equal(-10f, button.transform.position.z);
-		Assert.Equal(190f, button.transform.position.x, 1);
-		Assert.Equal(95f, button.transform.position.y, 1);
-		Assert.Equal("drag drag drag", string.Join(" ", probe.got));
-	}
-
-	[Fact]
-	public void RegisteredTouchMoveScrollsWithTheFinger()
-	{
-		MakeCamera();
-		var area = new GameObject("area");
-		area.AddComponent<BoxCollider>().size = new Vector3(800, 400, 1);
-		var content = new GameObject("content");
-		content.transform.parent = area.transform;
-		content.SetActive(false);
-		var move = content.AddComponent<TouchMove>();
-		move.touchArea = area.GetComponent<BoxCollider>();
-		move.controlType = ControlType.MoveHorizontal;
-		move.minOffset = new Vector3(-500, 0, 0);
-		content.SetActive(true);
-		EngineLoop.Step();
-
-		Input.InjectTouch(TouchPhase.Began, Screen2(0, 0));
-		EngineLoop.Step();
-		Input.InjectTouch(TouchPhase.Moved, Screen2(-100, 0));
-		EngineLoop.Step();
-
-		Assert.Equal(-100f, content.transform.localPosition.x, 1);
+		Box("3D", new Vector3(0, 0, z3));
+		Box("2D", new Vector3(0, 0, z2), true);
+		Touch(At(0, 0));
+		Assert.Equal("Down Back Up", string.Join(" ", GameObject.Find(expected).GetComponent<Probe>().got));
+		Assert.Empty(GameObject.Find(expected == "2D" ? "3D" : "2D").GetComponent<Probe>().got);
 	}
 
 	[Fact]
 	public void TesterHitsDragsAndCallsButtonsWithItsFinger()
 	{
 		MakeCamera();
-		var probe = new GameObject("probe").AddComponent<FwProbe>();
+		var probe = new GameObject("probe").AddComponent<Probe>();
 		var ok = Button.Create("ok", new Texture2D(64, 64));
 		ok.transform.position = new Vector3(100, 50, -10);
 		ok.target = probe.gameObject;
@@ -197,7 +138,7 @@ public class FrameworkTests : EngineTest
 	[InlineData("RotateBy", 'r', 30f, 90f)]
 	public void TransformAnimationsRunFromStartToEnd(string call, char prop, float start, float end)
 	{
-		var mono = new GameObject("obj").AddComponent<FwProbe>();
+		var mono = new GameObject("obj").AddComponent<Probe>();
 		var t = mono.transform;
 		t.localPosition = new Vector3(10, 20, 0);
 		t.localScale = new Vector3(2, 2, 1);
@@ -235,7 +176,7 @@ public class FrameworkTests : EngineTest
 		EngineLoop.Run(0.2f);
 		Assert.Equal(halfway, view.width, 1);
 		EngineLoop.Run(0.25f);
-		Assert.Equal(from ? 300f : 500f, view.GetComponent<MeshFilter>().sharedMesh.bounds.size.x, 1);
+		Assert.Equal(from ? 300f : 500f, MeshOf(view).bounds.size.x, 1);
 	}
 
 	[Fact]

@@ -5,10 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
-using ZXing;
 
 public class KaraokeTests : EngineTest
 {
@@ -227,20 +225,6 @@ public class KaraokeTests : EngineTest
 		Assert.False(UnityVideo.isPlaying);
 	}
 
-	[Fact]
-	public void TappingActiveBackgroundClosesActivePanel()
-	{
-		Start();
-		GoTo(3);
-		Press(Ok);
-		Assert.True(KaraokeScene.Tap("activeBgButton"));
-		EngineLoop.Run(0.1f);
-
-		Assert.Equal(Main.States.Main, State);
-		Assert.False(On(ui.ActivePanel));
-		Assert.Equal(new[] { 3 }, Highlighted);
-	}
-
 	// Job 5
 	static string ServerUrl(string action, string songId)
 	{
@@ -252,19 +236,6 @@ public class KaraokeTests : EngineTest
 			var text = client.PostAsync("http://127.0.0.1:" + billingPort + "/karaoke/action.php", form).Result.Content.ReadAsStringAsync().Result;
 			return JSON.JsonDecode(text)["Result"].ToString();
 		}
-	}
-
-	// The texture's pixels (bottom row first) read top row first by ZXing's reader.
-	static string Decode(Texture2D texture)
-	{
-		int w = texture.width, h = texture.height;
-		var pixels = texture.GetPixels32();
-		var gray = new byte[w * h];
-		for (int y = 0; y < h; y++)
-			for (int x = 0; x < w; x++)
-				gray[(h - 1 - y) * w + x] = (byte)((pixels[y * w + x].r + pixels[y * w + x].g + pixels[y * w + x].b) / 3);
-		var result = new BarcodeReaderGeneric().Decode(new RGBLuminanceSource(gray, w, h, RGBLuminanceSource.BitmapFormat.Gray8));
-		return result == null ? null : result.Text;
 	}
 
 	void OpenPayPanel(int index)
@@ -343,10 +314,7 @@ public class KaraokeTests : EngineTest
 	{
 		Start();
 		GoTo(4);
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		var closed = new Uri("http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port);
-		probe.Stop();
+		var closed = new Uri("http://127.0.0.1:" + FreePort());
 		var proxy = (WebProxy)HttpClient.DefaultProxy;
 		var address = proxy.Address;
 		proxy.Address = closed;

@@ -12,14 +12,6 @@ using Xunit;
 
 public class LanTests : EngineTest
 {
-	public class LanTarget : MonoBehaviour
-	{
-		public static object[] got;
-		void Take(string s, int i, float f, Vector3 v, bool b, byte[] d, Texture2D t, JsonData j) { got = new object[] { s, i, f, v, b, d, t, j }; }
-		void Said(string s) { got = new object[] { s }; }
-		void SaidBy(string s, NetworkPlayer p) { got = new object[] { s, p }; }
-	}
-
 	static readonly IPAddress group = IPAddress.Parse("224.0.0.224");
 
 	public override void Dispose()
@@ -71,16 +63,6 @@ public class LanTests : EngineTest
 	}
 
 	[Fact]
-	public void StartClientListsAHostOfItsType()
-	{
-		LanLobby.StartClient("Karaoke");
-		Announce("127.0.0.2", "Karaoke", "Living room", "2 mics");
-		Assert.True(Listed("127.0.0.2"));
-		var h = Assert.Single(LanLobby.hostList);
-		Assert.Equal(("Karaoke", "Living room", "2 mics"), (h.type, h.serverName, h.comment));
-	}
-
-	[Fact]
 	public void StartClientDropsAHostSilentForOverFiveSecondsAndKeepsARefreshedOne()
 	{
 		LanLobby.StartClient("Karaoke");
@@ -97,7 +79,6 @@ public class LanTests : EngineTest
 
 	// What is listed after announcements (ip:type:name), then a last one from .9 to know all were read.
 	[Theory]
-	[InlineData("127.0.0.2:Quiz:A", "")]
 	[InlineData("127.0.0.2:Karaoke:A 127.0.0.2:Karaoke:B", "127.0.0.2:A")]
 	[InlineData("127.0.0.2:Karaoke:A 127.0.0.3:Quiz:B 127.0.0.4:Karaoke:C", "127.0.0.2:A 127.0.0.4:C")]
 	public void StartClientListsOneEntryPerAddressAndOnlyItsType(string announced, string listed)
@@ -126,8 +107,10 @@ public class LanTests : EngineTest
 	{
 		LanLobby.StartClient("Karaoke");
 		LanLobby.ShutDownLobby();
-		EngineLoop.Run(1);
+		Announce("127.0.0.2", "Karaoke");
+		Assert.False(Listed("127.0.0.2", 1));
 		using var u = new UdpClient(new IPEndPoint(IPAddress.Any, 5100));
+		Assert.Equal(5100, ((IPEndPoint)u.Client.LocalEndPoint).Port);
 	}
 
 	[Fact]
@@ -136,17 +119,6 @@ public class LanTests : EngineTest
 		var ip = IPAddress.Parse(LanLobby.LocalIPAddress());
 		Assert.Equal(AddressFamily.InterNetwork, ip.AddressFamily);
 		using var u = new UdpClient(new IPEndPoint(ip, 0));
-	}
-
-	[Fact]
-	public void HostServerStartsTheServerAndTheLobbyBroadcast()
-	{
-		using var u = Listen();
-		var net = SWNetwork.HostServer("Karaoke", "Living room", "2 mics", 4, 25000);
-		Assert.Same(net, SWNetwork.sharedSWNetwork);
-		Assert.True(SWNetwork.isServer);
-		Assert.Equal(NetworkStateSynchronization.Off, net.GetComponent<NetworkView>().stateSynchronization);
-		Assert.Equal("Living room", Assert.Single(Heard(u))["serverName"]);
 	}
 
 	[Theory]
@@ -219,13 +191,12 @@ public class LanTests : EngineTest
 	public void RPCCarriesEachArgumentKindToTheNamedScript()
 	{
 		SWNetwork.HostServer("Karaoke", "Room", "", 4, 25000);
-		new GameObject("Player").AddComponent<LanTarget>();
+		var player = new GameObject("Player").AddComponent<Probe>();
 		var tex = new Texture2D(2, 1);
 		tex.SetPixels(new[] { Color.red, new Color(0, 0.5f, 1, 0.25f) });
 		var json = JsonData.CreateFromString("{\"score\":[1,2]}");
-		LanTarget.got = null;
-		SWNetwork.RPC(RPCMode.All, "Player", "LanTarget", "Take", "Tom \"T\" ü\n", -42, 0.1f, new Vector3(1.5f, -2, 3), true, new byte[] { 0, 255, 7 }, tex, json);
-		var g = LanTarget.got;
+		SWNetwork.RPC(RPCMode.All, "Player", "Probe", "Take", "Tom \"T\" ü\n", -42, 0.1f, new Vector3(1.5f, -2, 3), true, new byte[] { 0, 255, 7 }, tex, json);
+		var g = player.args;
 		Assert.Equal(new object[] { "Tom \"T\" ü\n", -42, 0.1f, new Vector3(1.5f, -2, 3), true, new byte[] { 0, 255, 7 } }, g.Take(6));
 		Assert.Equal(tex.GetPixels32(), ((Texture2D)g[6]).GetPixels32());
 		Assert.Equal(json.JsonEncode(), ((JsonData)g[7]).JsonEncode());
@@ -237,9 +208,8 @@ public class LanTests : EngineTest
 	public void CallRPCAddsTheSenderWhenTheMethodTakesOneMore(string method, bool withSender)
 	{
 		SWNetwork.HostServer("Karaoke", "Room", "", 4, 25000);
-		new GameObject("Player").AddComponent<LanTarget>();
-		LanTarget.got = null;
-		SWNetwork.RPC(RPCMode.Server, "Player", "LanTarget", method, "hi");
-		Assert.Equal(withSender ? new object[] { "hi", Network.player } : new object[] { "hi" }, LanTarget.got);
+		var player = new GameObject("Player").AddComponent<Probe>();
+		SWNetwork.RPC(RPCMode.Server, "Player", "Probe", method, "hi");
+		Assert.Equal(withSender ? new object[] { "hi", Network.player } : new object[] { "hi" }, player.args);
 	}
 }

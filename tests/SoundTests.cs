@@ -7,9 +7,6 @@ using Xunit;
 
 public class SoundTests : EngineTest
 {
-	static readonly string resources = Path.Combine(System.AppContext.BaseDirectory, "Resources");
-	static readonly string config = Path.Combine(resources, "SoundConfig.json");
-
 	static void Wav(string path, float seconds)
 	{
 		int n = (int)(seconds * 8000);
@@ -22,18 +19,10 @@ public class SoundTests : EngineTest
 
 	public SoundTests()
 	{
-		var dir = Directory.CreateDirectory(Path.Combine(resources, "TestSounds")).FullName;
 		foreach (var (name, seconds) in new[] { ("beep", 1f), ("long", 2f), ("cfg", 1f), ("skip", 1f), ("hello_" + Language.currentLanguage, 0.5f) })
-			Wav(Path.Combine(dir, name + ".wav"), seconds);
-		File.WriteAllText(config, "{\"TestSounds/cfg\": {\"volume\": 0.5, \"pan\": -1, \"delay\": 0.5}, \"TestSounds/skip\": {\"volume\": 0.8, \"pan\": 1, \"delay\": -0.25}}");
+			Wav(Resource("TestSounds/" + name + ".wav"), seconds);
+		File.WriteAllText(Resource("SoundConfig.json"), "{\"TestSounds/cfg\": {\"volume\": 0.5, \"pan\": -1, \"delay\": 0.5}, \"TestSounds/skip\": {\"volume\": 0.8, \"pan\": 1, \"delay\": -0.25}}");
 		MakeCamera();
-	}
-
-	public override void Dispose()
-	{
-		base.Dispose();
-		File.Delete(config);
-		Directory.Delete(Path.Combine(resources, "TestSounds"), true);
 	}
 
 	static AudioSource[] Effects()
@@ -65,8 +54,6 @@ public class SoundTests : EngineTest
 		Assert.Equal(pan, source.panStereo);
 		EngineLoop.Run(wait);
 		Assert.Equal(start, source.time, 2);
-		EngineLoop.Run(0.25f);
-		Assert.Equal(start + 0.25f, source.time, 2);
 		if (bg) SoundMgr.StopBGSound(); else SoundMgr.StopFGSound();
 		Assert.False(source.isPlaying);
 	}

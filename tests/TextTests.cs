@@ -7,9 +7,6 @@ using Xunit;
 
 public class TextTests : EngineTest
 {
-	static TextMesh Tm(Component c) { return c.GetComponent<TextMesh>(); }
-	static Material Mat(Component c) { return c.GetComponent<Renderer>().sharedMaterial; }
-
 	static Label FitLabel(float size, float width, float height)
 	{
 		var l = Label.Create("l", null, null, 1);
@@ -126,16 +123,15 @@ public class TextTests : EngineTest
 		else c = MakeTextView(text, true);
 		EngineLoop.Step();
 		Vector2 p = Camera.main.WorldToScreenPoint(c.transform.position + new Vector3(5, -5, 0));
-		Input.InjectTouch(TouchPhase.Began, p); EngineLoop.Step();
-		Input.InjectTouch(TouchPhase.Moved, p + new Vector2(0, 10)); EngineLoop.Step();
-		Input.InjectTouch(TouchPhase.Moved, p + new Vector2(0, 20)); EngineLoop.Step();
+		Down(p);
+		Move(p + new Vector2(0, 10));
+		Move(p + new Vector2(0, 20));
 		Assert.Equal(10f, Mat(c).GetFloat("_MoveYOffset"));
-		Input.InjectTouch(TouchPhase.Ended, p + new Vector2(0, 20)); EngineLoop.Step();
+		Up();
 		EngineLoop.Run(0.5f);
 		Assert.Equal(55.3f, Mat(c).GetFloat("_MoveYOffset"), 1);
 	}
 
-	static Vector3[] Verts(Component c) { return c.GetComponent<MeshFilter>().sharedMesh.vertices; }
 	static Vector2 Uv(TextView tv, char ch) { CharacterInfo i; tv.font.GetCharacterInfo(ch, out i, 100, FontStyle.Normal); return i.uvTopLeft; }
 
 	[Fact]
@@ -143,7 +139,7 @@ public class TextTests : EngineTest
 	{
 		var tv = MakeTextView("ab");
 		var v = Verts(tv);
-		var m = tv.GetComponent<MeshFilter>().sharedMesh;
+		var m = MeshOf(tv);
 		// 0.55 world units per px: 'a' 0..33 wide, from 4 below the top down 55; 'b' next; the cursor before 'a'.
 		Assert.Equal(new[] { new Vector3(0, -4, 0), new Vector3(33, -4, 0), new Vector3(33, -59, 0), new Vector3(0, -59, 0) }, v.Skip(4).Take(4));
 		Assert.Equal(new Vector3(33, -4, 0), v[8]);
@@ -166,7 +162,7 @@ public class TextTests : EngineTest
 		tv.placeHolder = placeHolder;
 		tv.secure = secure;
 		tv.text = text;
-		var m = tv.GetComponent<MeshFilter>().sharedMesh;
+		var m = MeshOf(tv);
 		for (int k = 0; k < shown.Length; k++) Assert.Equal(Uv(tv, shown[k]), m.uv[4 + 4 * k]);
 		int last = 4 + 4 * (shown.Length - 1);
 		Assert.Equal(new Vector2(lastX, multiline ? -64 : -4), (Vector2)m.vertices[last]);
@@ -196,14 +192,14 @@ public class TextTests : EngineTest
 		tv.finishEditDelegate += t => calls.Add("end");
 		tv.StartEditing();
 		var kb = TouchScreenKeyboard.current;
-		Assert.Equal(Color.yellow, tv.GetComponent<MeshFilter>().sharedMesh.colors[4]);
+		Assert.Equal(Color.yellow, MeshOf(tv).colors[4]);
 		kb.text = "hi";
 		EngineLoop.Run(0.3f);
-		Assert.Equal(Uv(tv, 'i'), tv.GetComponent<MeshFilter>().sharedMesh.uv[8]);
+		Assert.Equal(Uv(tv, 'i'), MeshOf(tv).uv[8]);
 		if (cancel) kb.wasCanceled = true; else kb.done = true;
 		EngineLoop.Run(0.1f);
 		Assert.Equal(new[] { "begin", "hi", "end" }, calls);
-		Assert.Equal(Color.clear, tv.GetComponent<MeshFilter>().sharedMesh.colors[12]);
+		Assert.Equal(Color.clear, MeshOf(tv).colors[12]);
 	}
 
 	[Fact]
@@ -217,7 +213,7 @@ public class TextTests : EngineTest
 		TouchScreenKeyboard.current.text = "x";
 		EngineLoop.Run(0.3f);
 		Assert.Equal(("", 1), (tv.text, ended));
-		Assert.Equal(Color.clear, tv.GetComponent<MeshFilter>().sharedMesh.colors[4]);
+		Assert.Equal(Color.clear, MeshOf(tv).colors[4]);
 	}
 
 	[Fact]
@@ -230,7 +226,7 @@ public class TextTests : EngineTest
 		tv.scrollOffset = 100;
 		EngineLoop.Step();
 		// Scrolled by 100, a tap 30 below the top is nearest line 3 ('c', top at -124).
-		Touch(Camera.main.WorldToScreenPoint(new Vector3(2, -30, 0)));
+		Touch(At(2, -30));
 		EngineLoop.Run(0.1f);
 		Assert.Equal("a\nb\nc\nd", TouchScreenKeyboard.current.text);
 		Assert.Equal(1, began);
@@ -283,7 +279,7 @@ public class TextTests : EngineTest
 	[Fact]
 	public void TextFieldKeyboardEditingCallsBackWhenDone()
 	{
-		var sink = new GameObject("sink").AddComponent<ButtonTests.Sink>();
+		var sink = new GameObject("sink").AddComponent<Probe>();
 		var tf = Field();
 		tf.text = "";
 		var calls = new List<string>();

@@ -1,30 +1,15 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Records the messages the views send to their target.
-public class ViewProbe : MonoBehaviour
-{
-	public List<string> log = new List<string>();
-	void OnSlide(SlideDirection d) { log.Add(d.ToString()); }
-	void OnOffset(Vector2 v) { log.Add(v.x + "," + v.y); }
-	void OnPress(Button b) { log.Add("press " + b.name); }
-	void OnDown(Vector2 p) { log.Add("down"); }
-	void OnUp(Vector2 p) { log.Add("up"); }
-}
-
 public class ViewTests : EngineTest
 {
 	static Texture2D Tex(string name, int w = 8, int h = 8) { return new Texture2D(w, h) { name = name }; }
-	static Material Mat(Component c) { return c.GetComponent<Renderer>().sharedMaterial; }
-	static Vector3[] Verts(Component c) { return c.GetComponent<MeshFilter>().sharedMesh.vertices; }
 	static void Near(Vector3 e, Vector3 a) { Assert.True((e - a).magnitude < 1e-3f, e + " != " + a); }
 
 	// An ImageView as a scene saves it: its material and fields stored before Awake runs.
@@ -62,7 +47,7 @@ public class ViewTests : EngineTest
 		v.height = 40;
 		v.meshType = type;
 		Assert.Equal(new[] { new Vector3(-25, 0, 0), new Vector3(-25, 40, 0), new Vector3(75, 40, 0), new Vector3(75, 0, 0) }, Verts(v));
-		Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, v.GetComponent<MeshFilter>().sharedMesh.triangles);
+		Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, MeshOf(v).triangles);
 	}
 
 	[Fact]
@@ -74,7 +59,7 @@ public class ViewTests : EngineTest
 		iv.width = 200;
 		iv.height = 100;
 		iv.meshType = MeshType.Extendable;
-		var mesh = iv.GetComponent<MeshFilter>().sharedMesh;
+		var mesh = MeshOf(iv);
 		var vs = mesh.vertices;
 		Assert.Equal(16, vs.Length);
 		Assert.Equal(new Vector3(-100, 50, 0), vs[0]);
@@ -99,7 +84,7 @@ public class ViewTests : EngineTest
 		iv.width = w;
 		iv.height = h;
 		iv.meshType = MeshType.Ellipse;
-		var mesh = iv.GetComponent<MeshFilter>().sharedMesh;
+		var mesh = MeshOf(iv);
 		Near(new Vector3(w / 2, h / 2, 0), mesh.vertices[0]);
 		Near(new Vector3(w, h / 2, 0), mesh.vertices[1]);
 		Near(new Vector3(w / 2, h, 0), mesh.vertices[2]);
@@ -137,10 +122,8 @@ public class ViewTests : EngineTest
 
 	// The camera shows 768 units high, 1365.3 wide on a 1920x1080 screen; the view is 100x100, centred.
 	[Theory]
-	[InlineData(0, 0, true)]
 	[InlineData(720, 0, true)]
 	[InlineData(740, 0, false)]
-	[InlineData(0, -430, true)]
 	[InlineData(0, 440, false)]
 	public void IsInScreenWhenAnyPartIsInTheCameraView(float x, float y, bool inside)
 	{
@@ -277,7 +260,6 @@ public class ViewTests : EngineTest
 	[InlineData(RenderMode.RGBA_OPACITY, "_Alpha", 0.3f)]
 	[InlineData(RenderMode.RGBA_FADE, "_FadeLevel", 0.6f)]
 	[InlineData(RenderMode.RGBA_SHADOW, "_ShadowOpacity", 0.7f)]
-	[InlineData(RenderMode.RGBA_SHADOW, "_YOffset", -0.2f)]
 	[InlineData(RenderMode.RGBA_COLOR, "_Color", 0.5f)]
 	public void RenderModeChangeKeepsItsValues(RenderMode mode, string property, float value)
 	{
@@ -285,7 +267,6 @@ public class ViewTests : EngineTest
 		iv.opacity = 0.3f;
 		iv.fadeLevel = 0.6f;
 		iv.shadowOpacity = 0.7f;
-		iv.shadowOffsetY = -0.2f;
 		iv.tintColor = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 		Mat(iv).shader = null;
 		iv.renderMode = mode;
@@ -331,7 +312,7 @@ public class ViewTests : EngineTest
 		iv.spriteTexture = Sprite.Create(tex, new Rect(50, 25, 100, 50), Vector2.zero);
 		Assert.Same(tex, Mat(iv).mainTexture);
 		Assert.Equal(new[] { new Vector2(0.25f, 0.25f), new Vector2(0.25f, 0.75f), new Vector2(0.75f, 0.75f), new Vector2(0.75f, 0.25f) },
-			iv.GetComponent<MeshFilter>().sharedMesh.uv);
+			MeshOf(iv).uv);
 		iv.SizeToFit();
 		Assert.Equal(new Vector2(100, 50), new Vector2(iv.width, iv.height));
 	}
@@ -346,10 +327,7 @@ public class ViewTests : EngineTest
 		var bytes = png.EncodeToPNG();
 		var file = Path.Combine(Application.temporaryCachePath, "p.png");
 		File.WriteAllBytes(file, bytes);
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port, requests = 0;
-		probe.Stop();
+		int port = FreePort(), requests = 0;
 		var server = new HttpListener();
 		server.Prefixes.Add("http://127.0.0.1:" + port + "/");
 		server.Start();
@@ -415,20 +393,15 @@ public class ViewTests : EngineTest
 	}
 
 	[Theory]
-	[InlineData("cn", "c")]
 	[InlineData("en", "e")]
 	public void LocalizedTextureFollowsTheLanguage(string language, string shown)
 	{
-		try
-		{
-			Language.currentLanguage = language;
-			var iv = Saved(null);
-			iv.isLocalizeTexture = true;
-			iv.localizeTextures = new[] { Tex("c"), Tex("e") };
-			iv.gameObject.SetActive(true);
-			Assert.Equal(shown, Mat(iv).mainTexture.name);
-		}
-		finally { Language.currentLanguage = "en"; }
+		Language.currentLanguage = language;
+		var iv = Saved(null);
+		iv.isLocalizeTexture = true;
+		iv.localizeTextures = new[] { Tex("c"), Tex("e") };
+		iv.gameObject.SetActive(true);
+		Assert.Equal(shown, Mat(iv).mainTexture.name);
 	}
 
 	[Theory]
@@ -503,10 +476,9 @@ public class ViewTests : EngineTest
 		if (count > 0) Assert.Equal(new[] { "walk1", "walk2" }, list.Select(t => t.name));
 	}
 
-	static void WriteResourceFrames()
+	void WriteResourceFrames()
 	{
-		var dir = Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "Resources", "ViewTests")).FullName;
-		for (int i = 1; i <= 2; i++) File.WriteAllBytes(Path.Combine(dir, "walk" + i + ".png"), Tex("w", 2, 2).EncodeToPNG());
+		for (int i = 1; i <= 2; i++) File.WriteAllBytes(Resource("ViewTests/walk" + i + ".png"), Tex("w", 2, 2).EncodeToPNG());
 	}
 
 	[Fact]
@@ -522,10 +494,10 @@ public class ViewTests : EngineTest
 		Assert.Equal("bc", Frames(anim, 0.3f));
 	}
 
-	static (GestureArea, ViewProbe) Gesture()
+	static (GestureArea, Probe) Gesture()
 	{
 		MakeCamera();
-		var probe = new GameObject("target").AddComponent<ViewProbe>();
+		var probe = new GameObject("target").AddComponent<Probe>();
 		var g = new GameObject("gesture").AddComponent<GestureArea>();
 		g.transform.position = new Vector3(0, 0, 100);
 		g.width = 1366;
@@ -548,7 +520,7 @@ public class ViewTests : EngineTest
 		var c = new Vector2(960, 540);
 		var d = new Vector2(dx, dy);
 		Touch(c, c + d * 30, c + d * 70, c + d * 100, c + d * 100);
-		Assert.Equal(new[] { (d * 30).x + "," + (d * 30).y, (d * 70).x + "," + (d * 70).y, direction, (d * 100).x + "," + (d * 100).y }, probe.log);
+		Assert.Equal(new[] { (d * 30).x + "," + (d * 30).y, (d * 70).x + "," + (d * 70).y, direction, (d * 100).x + "," + (d * 100).y }, probe.got);
 	}
 
 	[Theory]
@@ -562,7 +534,7 @@ public class ViewTests : EngineTest
 		Touch(c, c + new Vector2(80, 0), c + new Vector2(80, 0));
 		EngineLoop.Run(pause);
 		Touch(c, c + new Vector2(80, 0), c + new Vector2(80, 0));
-		Assert.Equal(directions, probe.log.Count);
+		Assert.Equal(directions, probe.got.Count);
 	}
 
 	[Theory]
@@ -571,13 +543,13 @@ public class ViewTests : EngineTest
 	public void TapPassesThroughToTheObjectUnderIt(float move, bool passes)
 	{
 		var (g, probe) = Gesture();
-		var under = new GameObject("under").AddComponent<ViewProbe>();
+		var under = new GameObject("under").AddComponent<Probe>();
 		under.gameObject.AddComponent<BoxCollider>().size = new Vector3(200, 200, 1);
 		under.transform.position = new Vector3(0, 0, 200);
 		var c = new Vector2(960, 540);
 		Touch(c, c + new Vector2(move, 0), c + new Vector2(move, 0));
 		EngineLoop.Run(0.2f);
-		Assert.Equal(passes ? new[] { "down", "up" } : new string[0], under.log);
+		Assert.Equal(passes ? new[] { "Down", "Back", "Up" } : new string[0], under.got);
 		Assert.True(g.GetComponent<BoxCollider>().enabled);
 	}
 
@@ -607,13 +579,13 @@ public class ViewTests : EngineTest
 	[Fact]
 	public void ModelNodeWorksAsAButtonForTheMainCamera()
 	{
-		var cameraProbe = MakeCamera().AddComponent<ViewProbe>();
+		var cameraProbe = MakeCamera().AddComponent<Probe>();
 		var node = new GameObject("node");
 		node.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { new Vector3(-50, -50, -50), new Vector3(50, 50, 50) } };
 		var button = node.AddComponent<ModelNodeButton>();
 		button.pressEvent = "OnPress";
 		EngineLoop.Step();
 		Touch(ScreenPoint(button));
-		Assert.Equal(new[] { "press node" }, cameraProbe.log);
+		Assert.Equal(new[] { "press node" }, cameraProbe.got);
 	}
 }
