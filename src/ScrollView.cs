@@ -148,7 +148,7 @@ public class ScrollView : MonoBehaviour
 		// The depth is the z distance from this object to the touch area; masks are given it.
 		touchArea = transform.Find ("TouchArea").GetComponent<BoxCollider> ();
 		tm.touchArea = touchArea;
-		tm.pageControl = pc;
+		if (pc != null) tm.pageControl = pc;
 		
 		//调整物体位置
 		var depth = transform.position.z - touchArea.transform.position.z;//内容

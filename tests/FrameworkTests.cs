@@ -389,5 +389,10 @@ public class FrameworkTests : EngineTest
 		Assert.Equal(Vector3.zero, home.transform.localPosition);
 		Assert.Equal(homeCamera, Camera.main);
 		Assert.True(homeCamera.GetComponent<SWMain>().enabled);
+
+		// The home scene is pushed back again, as at first.
+		SceneMgr.PushScene("pushed", effect);
+		Assert.True(EngineLoop.RunUntil(() => !SWMain.locked, 2f));
+		Assert.Equal("home_0", home.name);
 	}
 }

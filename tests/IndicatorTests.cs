@@ -70,6 +70,21 @@ public class IndicatorTests : EngineTest
 		Assert.Equal(shown, bar.GetComponent<Renderer>().enabled);
 	}
 
+	// After a switch the bar shows the current progress: Extendable by its width, Normal by its x scale.
+	[Fact]
+	public void SwitchingModeShowsTheCurrentProgress()
+	{
+		var pv = Progress<ProgressView>();
+		pv.maxWidth = 200;
+		pv.progress = 0.3f;
+		pv.extendableTexture = true;
+		Assert.Equal(60, pv.progressBar.width, 3);
+		pv.progress = 0.5f;
+		pv.extendableTexture = false;
+		Assert.Equal(200, pv.progressBar.width);
+		Assert.Equal(0.5f, pv.progressBar.transform.localScale.x);
+	}
+
 	[Theory]
 	[InlineData(1, 0.3f, 0.3f)]
 	[InlineData(4, 0.7f, 0.75f)]
@@ -145,6 +160,8 @@ public class IndicatorTests : EngineTest
 		Assert.Equal(new[] { "start", "move " + progress, "end" }, t.got);
 		s.progress = 0.25f;
 		Assert.Equal(-50, knob.localPosition.x);
+		s.progress = 1.5f;
+		Assert.Equal(100, knob.localPosition.x);
 	}
 
 	static void Fan(CircleProgressView c, int i, float x, float y)
@@ -171,7 +188,7 @@ public class IndicatorTests : EngineTest
 		Fan(c, 1, 0, 16);
 		Fan(c, 9, side * 32 * Mathf.Sin(Mathf.PI / 4), 16 * Mathf.Cos(Mathf.PI / 4));
 		Fan(c, 16, side * 32 * Mathf.Sin(15 * Mathf.PI / 32), 16 * Mathf.Cos(15 * Mathf.PI / 32));
-		Fan(c, 17, 0, 0);
+		Fan(c, 17, side * 32, 0);
 		Assert.Equal(new[] { 0, 2, 1 }, MeshOf(c).triangles.Take(3));
 		c.SizeToFit(new Vector2(16, 16));
 		Assert.Equal(16, c.width);

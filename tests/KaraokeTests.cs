@@ -76,14 +76,28 @@ public class KaraokeTests : EngineTest
 		Assert.Equal(Main.States.Main, State);
 	}
 
-	[Fact]
-	public void StartWithoutNetworkToastsAndQuits()
+	// The host as the README starts it: input lines in, what it prints out.
+	static string RunHost(string input)
 	{
-		Application.internetReachability = NetworkReachability.NotReachable;
-		Start();
+		var output = new StringWriter();
+		var (stdin, stdout) = (Console.In, Console.Out);
+		Console.SetIn(new StringReader(input));
+		Console.SetOut(output);
+		try { Host.Main(); }
+		finally { Console.SetIn(stdin); Console.SetOut(stdout); }
+		return output.ToString();
+	}
+
+	// The engine answers from the machine, which has no network inside the tests' namespace.
+	[Fact]
+	public void HostStartedOfflineToastsAndQuits()
+	{
+		SetStatic(typeof(Application), "reachability", null);
+		var output = RunHost("left\n");
 
 		Assert.Equal(new[] { "网络不可用！" }, UnityToast.toasts);
-		Assert.True(EngineLoop.quitRequested);
+		Assert.Contains("Application.Quit", output);
+		Assert.DoesNotContain("state=", output);
 	}
 
 	// Job 2
@@ -350,7 +364,11 @@ public class KaraokeTests : EngineTest
 		Assert.Equal(Main.States.Main, State);
 		Assert.False(On(ui.QRPanel));
 		Assert.Equal(new[] { 1 }, Highlighted);
+		Assert.False(ui.QRButton.highlighted);
 		Assert.Empty(UnityToast.toasts);
+
+		Press(Ok);
+		Assert.Equal(Main.States.PlayVideo, State);
 	}
 
 	[Fact]
@@ -390,19 +408,16 @@ public class KaraokeTests : EngineTest
 	[Fact]
 	public void PauseStopsVideoAndEndsPageResumeStartsPage()
 	{
-		Start();
-		Press(Ok);
-		EngineLoop.ApplicationPause(true);
-		EngineLoop.Run(0.3f);
-		Assert.False(UnityVideo.isPlaying);
-		Assert.Equal(Main.States.Main, State);
-		Assert.False(On(ui.LoadingView));
-		Assert.True(Called("recordPageEnd()"));
-
-		EngineLoop.ApplicationPause(false);
-		EngineLoop.Run(0.3f);
-		Assert.True(Called("recordPageStart(MainActivity)"));
-		Assert.Equal(new[] { 0 }, Highlighted);
+		// Through the host's input lines; each step is a status line, then what the next line printed.
+		var steps = RunHost("ok\npause\nresume\n").Split("state=").Skip(1).ToArray();
+		Assert.Equal(3, steps.Length);
+		Assert.StartsWith("PlayVideo", steps[0]);
+		Assert.Contains("Video stopped", steps[0]);
+		Assert.Contains(MiStat + "recordPageEnd()", steps[0]);
+		Assert.StartsWith("Main highlighted=[1001 ", steps[1]);
+		Assert.Contains("LoadingView=off", steps[1]);
+		Assert.Contains(MiStat + "recordPageStart(MainActivity)", steps[1]);
+		Assert.StartsWith("Main highlighted=[1001 ", steps[2]);
 	}
 
 	[Fact]

@@ -138,6 +138,19 @@ public class ScrollTests : EngineTest
 		Assert.Equal(page == start ? new string[0] : new[] { "page" + page }, target.got);
 	}
 
+	// Dots set on the TouchMove itself stay when the ScrollView has none to hand on.
+	[Fact]
+	public void DotsSetOnTheTouchMoveStayWithoutTheScrollViews()
+	{
+		PageControl pc = null;
+		Scroll(ControlType.MoveHorizontal, new Vector2(1200, 0), s =>
+		{
+			s.pagingEnabled = true;
+			content.GetComponent<TouchMove>().pageControl = pc = new GameObject("Dots").AddComponent<PageControl>();
+		});
+		Assert.Equal(3, pc.numberOfPages);
+	}
+
 	[Fact]
 	public void CurrentPageMovesToItsPageAndTellsTarget()
 	{
@@ -241,7 +254,7 @@ public class ScrollTests : EngineTest
 
 	// A TableView as a scene has it: a "TouchArea" box and a top-anchored "TableViewCell" template
 	// holding an empty "icon" and a "frame" with its own texture.
-	TableView Table()
+	TableView Table(float cellAnchorY = 1)
 	{
 		MakeCamera();
 		target = new GameObject("target").AddComponent<Probe>();
@@ -254,7 +267,7 @@ public class ScrollTests : EngineTest
 		tv.rowSetupMethod = "SetupRow";
 		AddTouchArea(root);
 		var cell = new GameObject("TableViewCell").AddComponent<TableViewCell>();
-		cell.anchorPoint = new Vector2(0.5f, 1);
+		cell.anchorPoint = new Vector2(0.5f, cellAnchorY);
 		cell.width = 400;
 		cell.height = 100;
 		ImageView.Create("icon", null, cell.transform);
@@ -282,6 +295,14 @@ public class ScrollTests : EngineTest
 		tm.contentOffset = new Vector2(0, 9999);
 		Assert.Equal(2200 - 300, Pos.y, 3);
 		Assert.Same(tv, TableView.Find("Table"));
+	}
+
+	// Row 0's top edge sits gap/2 under the touch area's top whatever the cell's anchor.
+	[Fact]
+	public void ReloadDataPlacesACentreAnchoredRowUnderTheTop()
+	{
+		var tv = Table(0.5f);
+		Assert.Equal(95, tv.cells[0].transform.position.y, 3);
 	}
 
 	// Rows are checked as the drag moves them (against where the previous move left them).

@@ -98,6 +98,15 @@ public class TextTests : EngineTest
 	}
 
 	[Fact]
+	public void PlainLabelKeepsItsTextWhenSized()
+	{
+		var l = Label.Create("l", "keep me");
+		l.width = 300;
+		l.height = 40;
+		Assert.Equal("keep me", Tm(l).text);
+	}
+
+	[Fact]
 	public void LabelTakesLocalizedTextSizeAndStyleByKey()
 	{
 		SetStatic(typeof(Language), "isInited", true);
