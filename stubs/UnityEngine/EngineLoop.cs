@@ -248,11 +248,13 @@ namespace UnityEngine
 		}
 		static void FinishLoad(AsyncOperation op, string name, bool additive)
 		{
+			// An additive load adds to the current level, whose objects and name stay.
 			if (!additive)
+			{
 				foreach (var go in objects.ToList())
 					if (go.transform.parent == null && !go.dontDestroyOnLoad && !go.destroyed) go.DestroyNow();
-			// An additive load adds to the current level, whose name stays.
-			if (!additive) loadedLevel = name;
+				loadedLevel = name;
+			}
 			scenes[name]();
 			op.done = true;
 		}
