@@ -1,5 +1,5 @@
 // Stand-ins for UnityEngine.WWW (file:// and http(s) read for real in the background: HttpClient, so
-// http_proxy applies; results land on the frame loop), WWWForm (form-urlencoded) and AssetBundle.
+// http_proxy applies; results land on the frame loop; Dispose lets go of the data), WWWForm (form-urlencoded) and AssetBundle.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW
+	public class WWW : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient();
 		readonly string _url;
@@ -55,6 +55,8 @@ namespace UnityEngine
 				done = true;
 			});
 		}
+
+		public void Dispose() { data = new byte[0]; bundle = null; }
 
 		public bool isDone { get { return done; } }
 		public string error { get { return _error; } }
