@@ -236,6 +236,10 @@ public class SWNetwork : MonoBehaviour
     {
         object component = UnityEngine.GameObject.Find(gameObjectName).GetComponent(scriptName);
         var method = component.GetType().GetMethod(methodName, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+        if (!method.IsDefined(typeof(RPCAttribute), true))
+        {
+            return;
+        }
         var argList = JsonData.CreateFromString(SWNetwork.GetString(args));
         var paramCount = method.GetParameters().Length;
         var parameters = new object[paramCount];

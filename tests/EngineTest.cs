@@ -56,9 +56,9 @@ public class Probe : MonoBehaviour
 	void OnStart(Slider s) { got.Add("start"); }
 	void Slid(Slider s) { got.Add("move " + s.progress); }
 	void OnEnd(Slider s) { got.Add("end"); }
-	void Take(string s, int i, float f, Vector3 v, bool b, byte[] d, Texture2D t, JsonData j) { args = new object[] { s, i, f, v, b, d, t, j }; }
-	void Said(string s) { args = new object[] { s }; }
-	void SaidBy(string s, NetworkPlayer p) { args = new object[] { s, p }; }
+	[RPC] void Take(string s, int i, float f, Vector3 v, bool b, byte[] d, Texture2D t, JsonData j) { args = new object[] { s, i, f, v, b, d, t, j }; }
+	[RPC] void Said(string s) { args = new object[] { s }; }
+	[RPC] void SaidBy(string s, NetworkPlayer p) { args = new object[] { s, p }; }
 }
 
 public abstract class EngineTest : IDisposable
