@@ -152,6 +152,7 @@ public class LanLobby : MonoBehaviour {
 		} catch (System.Exception) {
 			return;
 		}
+		try {
 		JsonData jd= JsonData.CreateFromString(Encoding.UTF8.GetString(receivedData));
 		
 		if (jd["Type"].ToString() == type) {
@@ -174,11 +175,17 @@ public class LanLobby : MonoBehaviour {
 			_hostList.Add(hostInfo);
 			}
 		}
+		} catch (System.Exception) {
+			// Not an announcement (no JSON, or a field missing): dropped, and the next packet is read.
+		}
         receivingData = false;
 	}
 
 	//Start to broadcast infomation
 	static IEnumerator StartBroadcast() {
+		if (udpClient != null) {
+			udpClient.Close();
+		}
 		udpClient = new UdpClient();
 		udpClient.JoinMulticastGroup(groupAddress);
 		remoteEnd = new IPEndPoint(groupAddress, startupPort);

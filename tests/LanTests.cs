@@ -44,8 +44,13 @@ public class LanTests : EngineTest
 	// The other device hosting: one announcement from its own loopback address.
 	static void Announce(string ip, string type, string name = "Room", string comment = "")
 	{
+		Send(ip, JsonSerializer.Serialize(new Dictionary<string, string> { ["Type"] = type, ["serverName"] = name, ["Comment"] = comment }));
+	}
+
+	static void Send(string ip, string packet)
+	{
 		using var u = new UdpClient(new IPEndPoint(IPAddress.Parse(ip), 0));
-		var b = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(new Dictionary<string, string> { ["Type"] = type, ["serverName"] = name, ["Comment"] = comment }));
+		var b = Encoding.UTF8.GetBytes(packet);
 		u.Send(b, b.Length, new IPEndPoint(group, 5100));
 	}
 
@@ -88,6 +93,17 @@ public class LanTests : EngineTest
 		Announce("127.0.0.9", "Karaoke");
 		Assert.True(Listed("127.0.0.9"));
 		Assert.Equal(listed, string.Join(" ", LanLobby.hostList.Where(h => h.ip != "127.0.0.9").Select(h => h.ip + ":" + h.serverName)));
+	}
+
+	[Theory]
+	[InlineData("hello")]
+	[InlineData("{\"Type\":\"Karaoke\"}")]
+	public void StartClientGoesOnListingAfterAPacketThatIsNoAnnouncement(string packet)
+	{
+		LanLobby.StartClient("Karaoke");
+		Send("127.0.0.2", packet);
+		Announce("127.0.0.3", "Karaoke");
+		Assert.True(Listed("127.0.0.3"));
 	}
 
 	[Fact]
@@ -211,5 +227,14 @@ public class LanTests : EngineTest
 		var player = new GameObject("Player").AddComponent<Probe>();
 		SWNetwork.RPC(RPCMode.Server, "Player", "Probe", method, "hi");
 		Assert.Equal(withSender ? new object[] { "hi", Network.player } : new object[] { "hi" }, player.args);
+	}
+
+	[Fact]
+	public void CallRPCRunsOnlyAMethodMarkedRPC()
+	{
+		SWNetwork.HostServer("Karaoke", "Room", "", 4, 25000);
+		var player = new GameObject("Player").AddComponent<Probe>();
+		SWNetwork.RPC(RPCMode.All, "Player", "Probe", "Done");
+		Assert.Empty(player.got);
 	}
 }
