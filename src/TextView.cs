@@ -97,6 +97,9 @@ public class TextView : MonoBehaviour
     private float lineHeight;
     private int estimateAutoNewLines;
     private System.Collections.ArrayList characterPositions;
+    // The mesh and material this view made (a clone starts out sharing its source's), destroyed when replaced.
+    private Mesh builtMesh;
+    private Material builtMaterial;
     [SerializeField] [HideInInspector] private int _cursorInsertIndex = 0;
     private bool cursorVisible = false;
 
@@ -124,6 +127,7 @@ public class TextView : MonoBehaviour
             GetComponent<Renderer>().sharedMaterial.SetFloat("_ScreenHeight", ProjectSettings.SceneHeight / 2);
             scrollOffset = scrollOffset;
             _textAlignment = value;
+            this.RebuildMesh();
         }
     }
     public float scrollOffset {
@@ -188,6 +192,8 @@ public class TextView : MonoBehaviour
         set {
             _font = value;
             var mat = new Material(Shader.Find("Swift/FontMask"));
+            Destroy(builtMaterial);
+            builtMaterial = mat;
             this.GetComponent<MeshRenderer>().sharedMaterial = mat;
             if(font != null) {
                 this.GetComponent<MeshRenderer>().sharedMaterial.mainTexture = font.material.mainTexture;
@@ -223,6 +229,7 @@ public class TextView : MonoBehaviour
                 value = 0;
             }
             _lineSpacing = value;
+            this.RebuildMesh();
         }
     }
     /// <summary>
@@ -635,11 +642,16 @@ public class TextView : MonoBehaviour
         mesh.triangles = triangles;
         mesh.colors = colors;
         mesh.uv = uvs;
+        Destroy(builtMesh);
+        builtMesh = mesh;
         gameObject.GetComponent<MeshFilter>().sharedMesh = mesh;
         UpdateSelection();
     }
 	
     private void UpdateSelection() {
+        if (_selectRange.endIndex > characterPositions.Count - 1) {
+            _selectRange.endIndex = characterPositions.Count - 1;
+        }
         SelectRange tmp = this.selectRange;
         if (tmp.startIndex < this.selectRange.endIndex && this.text.Length > 0) {
             var sPos = (Vector2)characterPositions[this.selectRange.startIndex];
