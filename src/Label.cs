@@ -226,6 +226,7 @@ public class Label : MonoBehaviour
 		TextMesh textMesh = GetComponent<TextMesh>();
 		if(textMesh == null) {
 			textMesh = gameObject.AddComponent<TextMesh>();
+			textMesh.font = (Font)Resources.GetBuiltinResource(typeof(Font), "Arial.ttf");
 			textMesh.alignment = TextAlignment.Center;
 			textMesh.anchor = TextAnchor.MiddleCenter;
 			textMesh.characterSize = 20;
@@ -258,8 +259,8 @@ public class Label : MonoBehaviour
 		}
 		
 		
-		// Reads the font atlas from the TextMesh font, so a font must be assigned before this
-		// runs.
+		// Reads the font atlas from the TextMesh font; a TextMesh added above starts with the
+		// built-in Arial.
 		GetComponent<Renderer>().sharedMaterial.mainTexture = GetComponent<TextMesh>().font.material.mainTexture;
 		
 		if(fitArea) {
@@ -469,9 +470,9 @@ public class Label : MonoBehaviour
 						textMesh.text = textMesh.text.Insert(textMesh.text.Length-1, "\n");	
 					} else {
 						bool newLineInserted = false;
-						// Breaks at the last space in the line built so far; position 0 is never
+						// Breaks at the last space in the current line; its first position is never
 						// chosen.
-						for(int j = textMesh.text.Length-1; j > 0; j--) {
+						for(int j = textMesh.text.Length-1; j > 0 && textMesh.text[j-1] != '\n'; j--) {
 							if(textMesh.text[j] == ' ') {
 								textMesh.text = textMesh.text.Insert(j, "\n");
 								newLineInserted = true;
@@ -607,6 +608,10 @@ public class Label : MonoBehaviour
 	/// the size unchanged, so text is only ever shrunk.
 	/// </summary>
 	public void FitSize(Vector2 size) {
+		// With no size requested, the mesh's own size is taken as the one to shrink from.
+		if(_characterSize == 0) {
+			_characterSize = _textMesh.characterSize;
+		}
 		_textMesh.characterSize = _characterSize;
 		
 		float scale = Mathf.Min(size.x / GetComponent<Renderer>().bounds.size.x, size.y / GetComponent<Renderer>().bounds.size.y);

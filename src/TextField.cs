@@ -366,6 +366,7 @@ public class TextField : MonoBehaviour
         if (_textMesh == null)
         {
             _textMesh = gameObject.AddComponent<TextMesh>();
+            _textMesh.font = (Font)Resources.GetBuiltinResource(typeof(Font), "Arial.ttf");
             _textMesh.alignment = TextAlignment.Left;
             _textMesh.anchor = TextAnchor.UpperLeft;
             _textMesh.characterSize = 15;
@@ -658,7 +659,7 @@ public class TextField : MonoBehaviour
                         else
                         {
                             bool inserted = false;
-                            for (int j = tm.text.Length - 1; j > 0; j--)
+                            for (int j = tm.text.Length - 1; j > 0 && tm.text[j - 1] != '\n'; j--)
                             {
                                 if (tm.text[j] == ' ')
                                 {
@@ -677,7 +678,7 @@ public class TextField : MonoBehaviour
                 }
                 if (trimTextWhenOverflow)
                 {
-                    if (GetComponent<Renderer>().bounds.size.y > height + 10f)
+                    if (GetComponent<Renderer>().bounds.size.y > (height + 10f) * transform.lossyScale.y)
                     {
                         try
                         {
