@@ -187,6 +187,8 @@ public class TextTests : EngineTest
 		var tv = MakeTextView("ab", false, align);
 		Assert.Equal(x, Verts(tv)[4].x);
 		Assert.Equal(new Vector3(centreX, -35, 0), tv.GetComponent<BoxCollider>().center);
+		tv.textAlignment = TextAlignment.Left;
+		Assert.Equal(0f, Verts(tv)[4].x);
 	}
 
 	[Theory]
@@ -255,6 +257,20 @@ public class TextTests : EngineTest
 		Assert.Equal(new[] { 33f, 0, 0 }, new[] { v[3].x, v[7].x, v[11].x });
 	}
 
+	[Fact]
+	public void TextViewRebuildsShorterTextUnderAStaleSelectionAndDestroysTheOldMesh()
+	{
+		var tv = MakeTextView("abcdef");
+		tv.selectRange = new SelectRange(1, 5);
+		var old = MeshOf(tv);
+		tv.text = "ab";
+		EngineLoop.Step();
+		Assert.True(old == null);
+		Assert.Equal(Uv(tv, 'b'), MeshOf(tv).uv[8]);
+		// The selection row now runs from 'b' to the end of the text.
+		Assert.Equal(33f, Verts(tv)[3].x);
+	}
+
 	[Theory]
 	[InlineData("", false, false, 350, "name")]
 	[InlineData("abc", true, false, 350, "\u2022\u2022\u2022")]
@@ -262,6 +278,7 @@ public class TextTests : EngineTest
 	[InlineData("abcdefghij", false, false, 36, "abcd...")]
 	[InlineData("abcdefghij", true, false, 36, "\u2022\u2022\u2022\u2022...")]
 	[InlineData("a bb cc ddd ee", false, true, 36, "a bb\n cc\n ddd\n ee")]
+	[InlineData("abc de fghijklmnopq", false, true, 36, "abc de\n fghij\nklmnop\nq")]
 	public void TextFieldShowsPlaceholderSecureTrimmedOrWrappedText(string text, bool secure, bool multiLine, float width, string shown)
 	{
 		var tf = Field();
@@ -272,6 +289,19 @@ public class TextTests : EngineTest
 		tf.text = text;
 		Assert.Equal(shown, Tm(tf).text);
 		Assert.Equal(text == "" ? Color.grey : Color.white, Tm(tf).color);
+	}
+
+	[Fact]
+	public void ScaledTextFieldTrimsOverflowAtItsScaledHeight()
+	{
+		var tf = Field();
+		tf.transform.localScale = new Vector3(2, 2, 1);
+		tf.multiLine = true;
+		tf.trimTextWhenOverflow = true;
+		tf.width = 36;
+		tf.height = 20;
+		tf.text = "a bb cc ddd ee";
+		Assert.Equal("a bb\n cc\n ddd...", Tm(tf).text);
 	}
 
 	[Fact]
