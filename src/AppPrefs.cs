@@ -185,7 +185,7 @@ public class AppPrefs : MonoBehaviour {
         try{
             _jd = JSON.JsonDecode(jsonString);
         }catch{
-            _jd = new JsonData(JsonType.OBJECT);
+            return;
         }
         SaveData();
     }

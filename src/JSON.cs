@@ -257,8 +257,8 @@ public class JSON
             if (!(success = UInt32.TryParse(new string(json, index, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out codePoint))) {
               return string.Empty;
             }
-            // convert the integer code point into a unicode char and add it to the string
-            s.Append(Char.ConvertFromUtf32((int) codePoint));
+            // add the hex value as one UTF-16 char; a surrogate pair comes as two escapes
+            s.Append((char) codePoint);
             // skip 4 chars
             index += 4;
           } else

@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System;
 using System.IO;
 using System.Reflection;
+using System.Globalization;
 
 public class JsonData : IEnumerable
 {
@@ -395,7 +396,7 @@ public class JsonData : IEnumerable
       result += "{\n";
       foreach (string key in jd.objectData.Keys)
       {
-        result += "\"" + key + "\":" + _JsonEncode(jd[key]);
+        result += "\"" + key.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\"", "\\\"") + "\":" + _JsonEncode(jd[key]);
         result += ",\n";
       }
 
@@ -419,7 +420,7 @@ public class JsonData : IEnumerable
     else if (jd.type == JsonType.NUMBER)
     {
       // Whole values print without a decimal point, so 3.0 is written as 3.
-      result += jd.doubleValue;
+      result += jd.doubleValue.ToString(CultureInfo.InvariantCulture);
     }
     else if (jd.type == JsonType.BOOL)
     {
@@ -691,7 +692,7 @@ public class JsonData : IEnumerable
       if (((int) doubleValue) == doubleValue)
         return ((int) doubleValue) + "";
       else
-        return doubleValue + "";
+        return doubleValue.ToString(CultureInfo.InvariantCulture);
     }
     else if (type == JsonType.ARRAY)
     {
@@ -745,7 +746,7 @@ public class JsonData : IEnumerable
       stringValue = stringValue.Replace(" ", string.Empty);
       string[] v = stringValue.Split(',');
 
-      return new Color(float.Parse(v[0]), float.Parse(v[1]), float.Parse(v[2]), float.Parse(v[3]));
+      return new Color(float.Parse(v[0], CultureInfo.InvariantCulture), float.Parse(v[1], CultureInfo.InvariantCulture), float.Parse(v[2], CultureInfo.InvariantCulture), float.Parse(v[3], CultureInfo.InvariantCulture));
     }
     else
     {
@@ -766,7 +767,7 @@ public class JsonData : IEnumerable
       stringValue = stringValue.Replace(" ", string.Empty);
       string[] v = stringValue.Split(',');
 
-      return new Vector3(float.Parse(v[0]), float.Parse(v[1]), float.Parse(v[2]));
+      return new Vector3(float.Parse(v[0], CultureInfo.InvariantCulture), float.Parse(v[1], CultureInfo.InvariantCulture), float.Parse(v[2], CultureInfo.InvariantCulture));
     }
     else
     {
@@ -783,7 +784,7 @@ public class JsonData : IEnumerable
     }
     else if (type == JsonType.STRING)
     {
-      return float.Parse(stringValue);
+      return float.Parse(stringValue, CultureInfo.InvariantCulture);
     }
     else
     {
@@ -799,7 +800,7 @@ public class JsonData : IEnumerable
     }
     else if (type == JsonType.STRING)
     {
-      return double.Parse(stringValue);
+      return double.Parse(stringValue, CultureInfo.InvariantCulture);
     }
     else
     {

@@ -1,6 +1,7 @@
 // TextureCache, JSON and JsonData, AppPrefs and Language: the data services, on files under the run's folders.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -69,6 +70,7 @@ public class DataTests : EngineTest
 	[InlineData("""{"a": null, "b": 1}""", """{"a":null,"b":1}""")]
 	[InlineData("[ null , true ]", "[null,true]")]
 	[InlineData(" \"\\u0041\" ", "\"A\"")]
+	[InlineData("\"\\ud83d\\ude00\"", "\"\U0001F600\"")]
 	[InlineData("""{"a" 1}""", "null")]
 	[InlineData("""{"a":1""", "null")]
 	[InlineData("""["x""", "null")]
@@ -110,6 +112,27 @@ public class DataTests : EngineTest
 		Assert.Equal(2, back["ints"][1].ToInt());
 		Assert.False(back["bools"][1].ToBool());
 		Assert.Equal(0.5, back["floats"][0].ToDouble());
+	}
+
+	[Fact]
+	public void JsonData_numbers_keep_the_dot_in_a_comma_decimal_culture()
+	{
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			var d = new JsonData(JsonType.OBJECT);
+			d["n"] = new JsonData(new[] { 1.5f, 2f });
+			d["s"] = new JsonData("2.5");
+			d["col"] = new JsonData(new Color(1, 0.5f, 0.25f, 1));
+			d["vec"] = new JsonData(new Vector3(1.5f, -2, 3));
+			var back = JSON.JsonDecode(d.JsonEncode());
+			Assert.Equal((1.5f, 2f, "1.5"), (back["n"][0].ToFloat(), back["n"][1].ToFloat(), back["n"][0].ToString()));
+			Assert.Equal((2.5f, 2.5), (back["s"].ToFloat(), back["s"].ToDouble()));
+			Assert.Equal(new Color(1, 0.5f, 0.25f, 1), back["col"].ToColor());
+			Assert.Equal(new Vector3(1.5f, -2, 3), back["vec"].ToVector3());
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Theory]
@@ -234,7 +257,7 @@ public class DataTests : EngineTest
 	}
 
 	[Fact]
-	public void AppPrefs_exports_and_loads_data_and_bad_json_empties_it()
+	public void AppPrefs_exports_and_loads_data_and_bad_json_keeps_it()
 	{
 		AppPrefs.SetString("user.name", "Ann");
 		var export = AppPrefs.ExportData();
@@ -245,7 +268,7 @@ public class DataTests : EngineTest
 
 		AppPrefs.LoadData("{\"user\":\"broken\nline\"}");
 		SetStatic(typeof(AppPrefs), "_jd", null);
-		Assert.Equal("{\n}\n", AppPrefs.ExportData());
+		Assert.Equal("Ann", AppPrefs.GetString("user.name"));
 	}
 
 	// ---- Language ----
