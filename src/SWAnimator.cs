@@ -14,7 +14,7 @@ public class SWAnimator : ScriptableObject
     {
       if (_swanimator == null)
       {
-        _swanimator = new SWAnimator();
+        _swanimator = (SWAnimator)CreateInstance(typeof(SWAnimator));
       }
 
       return _swanimator;
@@ -75,7 +75,7 @@ public class SWAnimator : ScriptableObject
     {
       SWAnimatorCleaner cleaner = bindGameObject.AddComponent<SWAnimatorCleaner>();
       cleaner.sequence = instance;
-      cleaner.killTime = duration * loops;
+      cleaner.killTime = duration * 2 * loops;
     }
 
     return instance;
@@ -265,6 +265,10 @@ public class SWAnimator : ScriptableObject
   public static void RemoveAnimation(GameObject go)
   {
     HOTween.Kill(go);
+    foreach (Component c in go.GetComponents<Component>())
+    {
+      HOTween.Kill(c);
+    }
     SWAnimatorCleaner cleaner = go.GetComponent<SWAnimatorCleaner>();
     if (cleaner != null)
     {
@@ -338,12 +342,14 @@ public class SWAnimator : ScriptableObject
 
         btn.renderMode = RenderMode.RGBA_OPACITY;
 
-        if (btn.fadeWhenDisabled && !btn.enabled && alphaValue > 0.5f)
+        float to = alphaValue;
+
+        if (btn.fadeWhenDisabled && !btn.enabled && to > 0.5f)
         {
-          alphaValue = 0.5f;
+          to = 0.5f;
         }
 
-        DoAnimation(btn, "opacity", alphaValue, duration, easeType);
+        DoAnimation(btn, "opacity", to, duration, easeType);
       }
 
       ImageView image = t.GetComponent<ImageView>();
@@ -548,7 +554,7 @@ public class SWAnimatorCleaner : MonoBehaviour
 
   public Sequence sequence;
 
-  void OnDestory()
+  void OnDestroy()
   {
     if (sequence != null)
     {

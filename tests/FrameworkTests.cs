@@ -198,19 +198,24 @@ public class FrameworkTests : EngineTest
 		Assert.Null(go.GetComponent<SWAnimatorCleaner>());
 	}
 
+	// a also fades its image: removing by its transform leaves the fade, by its game object stops it too.
 	[Theory]
-	[InlineData(false)]
-	[InlineData(true)]
-	public void RemoveAnimationStopsOneTargetRemoveAllStopsEvery(bool all)
+	[InlineData("one")]
+	[InlineData("all")]
+	[InlineData("object")]
+	public void RemoveAnimationStopsOneTargetRemoveAllStopsEvery(string remove)
 	{
-		var a = new GameObject("a").transform;
+		var image = ImageView.Create("a", new Texture2D(8, 8));
+		var a = image.transform;
 		var b = new GameObject("b").transform;
 		SWAnimator.MoveTo(a, new Vector3(100, 0, 0));
 		SWAnimator.MoveTo(b, new Vector3(100, 0, 0));
-		if (all) SWAnimator.RemoveAllAnimation(); else SWAnimator.RemoveAnimation(a);
+		SWAnimator.AlphaFadeTo(image, 0f);
+		if (remove == "all") SWAnimator.RemoveAllAnimation(); else if (remove == "one") SWAnimator.RemoveAnimation(a); else SWAnimator.RemoveAnimation(a.gameObject);
 		EngineLoop.Run(0.4f);
 		Assert.Equal(0f, a.localPosition.x);
-		Assert.Equal(all ? 0f : 100f, b.localPosition.x, 2);
+		Assert.Equal(remove == "all" ? 0f : 100f, b.localPosition.x, 2);
+		Assert.Equal(remove == "one" ? 0f : 1f, image.opacity, 2);
 	}
 
 	[Theory]
