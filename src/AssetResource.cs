@@ -18,5 +18,6 @@ public class AssetResource{
 		}else{
 			target.SendMessage(method, bundle.assetBundle, SendMessageOptions.DontRequireReceiver);
 		}
+		bundle.Dispose();
 	}
 }

@@ -172,6 +172,7 @@ public class SoundMgr : MonoBehaviour {
 		WWW www = new WWW(path);
 		yield return www;
 		AudioClip ac = www.GetAudioClip(false);
+		www.Dispose();
 		if(ac != null){			
 			// Sounds loaded from a path never use the config.
 			PlaySoundClip(ac, loop, track);
@@ -298,6 +299,8 @@ public class SoundMgr : MonoBehaviour {
 		if(sharedSoundMgr == null){
 			return;
 		}
+		// Every track's source goes below, so no track stays registered.
+		trackInfo.Clear();
 		AudioSource[] sources = sharedSoundMgr.GetComponents<AudioSource>();
 		
 		foreach(AudioSource source in sources){

@@ -131,11 +131,13 @@ public class SoundTests : EngineTest
 		Assert.True(source.isPlaying);
 	}
 
+	// After the stop the track takes a new sound (again: plain or with its config).
 	[Theory]
-	[InlineData("track", 2, true)]
-	[InlineData("effects", 0, true)]
-	[InlineData("all", 0, false)]
-	public void StopSoundTrackStopAllEffectSoundsAndStopAllSounds(string stop, int effectsLeft, bool bgPlays)
+	[InlineData("track", 2, true, "beep")]
+	[InlineData("effects", 0, true, "beep")]
+	[InlineData("effects", 0, true, "cfg")]
+	[InlineData("all", 0, false, "cfg")]
+	public void StopSoundTrackStopAllEffectSoundsAndStopAllSounds(string stop, int effectsLeft, bool bgPlays, string again)
 	{
 		SoundMgr.PlayBGSound("TestSounds/long");
 		SoundMgr.PlayFGSound("TestSounds/long");
@@ -150,5 +152,7 @@ public class SoundTests : EngineTest
 		Assert.Equal(effectsLeft, Effects().Length);
 		Assert.Equal(effectsLeft == 2, Effects().Any(s => s.isPlaying));
 		Assert.Equal(bgPlays, SoundMgr.bgSoundSource.isPlaying && SoundMgr.fgSoundSource.isPlaying);
+		SoundMgr.PlaySound("TestSounds/" + again, false, "voice");
+		Assert.Equal(again, SoundMgr.GetAudioSourceFromTrack("voice").clip.name);
 	}
 }
