@@ -204,7 +204,7 @@ using UnityEngine;
                 this.gameObject.transform.position = new Vector3(0, 0, -100);
             }
 
-            this.gameObject.transform.rotation = new Quaternion(0, 0, 0, 0);
+            this.gameObject.transform.rotation = Quaternion.identity;
             GetComponent<Camera>().orthographic = this.isOrthographic;
             GetComponent<Camera>().clearFlags = CameraClearFlags.Color;
             GetComponent<Camera>().backgroundColor = Color.black;

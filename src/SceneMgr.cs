@@ -128,7 +128,7 @@ public class SceneMgr : MonoBehaviour
             currentScene = (GameObject)pushSceneRoots[pushSceneRoots.Count - 1];
             currentScene.transform.localScale = Vector3.one;
             pushSceneRoots.RemoveAt(pushSceneRoots.Count - 1);
-            currentScene.name = currentScene.name.Replace("_" + pushSceneRoots.Count, "");
+            currentScene.name = currentScene.name.Substring(0, currentScene.name.LastIndexOf("_" + pushSceneRoots.Count));
 
             GameObject preCamera = (GameObject)pushSceneCameras[pushSceneCameras.Count - 1];
             preCamera.GetComponent<Camera>().enabled = true;
@@ -360,6 +360,7 @@ public class SceneMgr : MonoBehaviour
 
         HOTween.To(Camera.main.transform, _duration, parms);
         this.Invoke("DestoryMask", _duration + 0.1f);
+        UnityEngine.Object.Destroy(tex, _duration + 0.1f);
         yield break;
     }
 }

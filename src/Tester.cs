@@ -83,6 +83,11 @@ public class Tester : MonoBehaviour
     protected void DragButton(string buttonName, Vector3 to)
     {
         Button button = Button.Find(buttonName);
+        if (!button)
+        {
+            DisplayError("Button(" + buttonName + ") not exist");
+            return;
+        }
         Vector2 center = GetButtonCenter(button);
         TouchDown(center);  //滑动信息
         MoveTo(to);
