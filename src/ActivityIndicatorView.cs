@@ -57,6 +57,7 @@ public class ActivityIndicatorView : View
             {
                 hidden = false;
                 _isAnimating = true;
+                StopCoroutine("DoSpinAnimation");
                 StartCoroutine("DoSpinAnimation");
             }
             else

@@ -40,6 +40,8 @@ public class MotionEffect : MonoBehaviour
 			foreach (GameObject floatingObject in this.floatingObjects) 
 			{
 				if (floatingObject == null) {
+					// A placeholder keeps the positions in step with the list's indices.
+					this.objectPositions.Add(Vector3.zero);
 					continue;	
 				}
 				
@@ -99,7 +101,9 @@ public class MotionEffect : MonoBehaviour
 			}
 		}
 
-		backgroundObject.transform.localPosition = this.backgroundPosition - moveDirection * 2f;
+		if (backgroundObject != null) {
+			backgroundObject.transform.localPosition = this.backgroundPosition - moveDirection * 2f;
+		}
 		if (backgroundObject2 != null) {
 			backgroundObject2.transform.localPosition = this.backgroundPosition2 - moveDirection;
 		}

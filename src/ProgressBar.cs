@@ -27,7 +27,7 @@ public class ProgressBar : View
 	}
 	
 	[HideInInspector]
-	public float progress=1.5f;//进度值
+	public float progress=1f;//进度值
 
 
 	/// <summary>

@@ -194,7 +194,8 @@ public class TableView : UnityEngine.MonoBehaviour {
     // 动态调整高度(会屏蔽滑动一段时间)
     public void SetRowHeight(int rowIndex, int height, bool animated = false) {
         float currentY = 0;
-        UnityEngine.Vector3 originPos = tableViewCell.transform.position;
+        // Rows are placed in cellsParent's space, where row 0 keeps the place ReloadData gave it.
+        UnityEngine.Vector3 originPos = _cellArray.Length > 0 ? _cellArray[0].transform.localPosition : UnityEngine.Vector3.zero;
         int rowCounter = 0;
         while (true) {
             UnityEngine.Transform trans = cellsParent.FindChild("row" + rowCounter);

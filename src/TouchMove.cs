@@ -188,7 +188,7 @@ public class TouchMove : MonoBehaviour
                 value = 0;
             }
             minOffset.x = -value;
-            totalPageCount = (int)Mathf.Ceil(moveLeftWidth / pageSize.x);
+            totalPageCount = (int)(moveLeftWidth / pageSize.x) + 1;
             if (pageControl != null)
             {
                 pageControl.numberOfPages = totalPageCount;

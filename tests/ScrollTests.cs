@@ -118,7 +118,7 @@ public class ScrollTests : EngineTest
 	{
 		var cur = new Texture2D(8, 8);
 		PageControl pc = null;
-		var sv = Scroll(ControlType.MoveHorizontal, new Vector2(1200, 0), s =>
+		var sv = Scroll(ControlType.MoveHorizontal, new Vector2(800, 0), s =>
 		{
 			s.pagingEnabled = true;
 			s.pc = pc = new GameObject("Dots").AddComponent<PageControl>();
@@ -127,7 +127,7 @@ public class ScrollTests : EngineTest
 		sv.currentPage = start;
 		target.got.Clear();
 		Assert.Equal(3, sv.totalPageCount);
-		Assert.Equal(new Vector2(1200, 0), sv.contentSize);
+		Assert.Equal(new Vector2(800, 0), sv.contentSize);
 		Drag(path);
 		Up();
 		EngineLoop.Run(0.5f);
@@ -138,23 +138,26 @@ public class ScrollTests : EngineTest
 		Assert.Equal(page == start ? new string[0] : new[] { "page" + page }, target.got);
 	}
 
-	// Dots set on the TouchMove itself stay when the ScrollView has none to hand on.
+	// Dots set on the TouchMove itself stay when the ScrollView has none to hand on; one page hides them.
 	[Fact]
 	public void DotsSetOnTheTouchMoveStayWithoutTheScrollViews()
 	{
 		PageControl pc = null;
-		Scroll(ControlType.MoveHorizontal, new Vector2(1200, 0), s =>
+		var sv = Scroll(ControlType.MoveHorizontal, new Vector2(800, 0), s =>
 		{
 			s.pagingEnabled = true;
 			content.GetComponent<TouchMove>().pageControl = pc = new GameObject("Dots").AddComponent<PageControl>();
 		});
 		Assert.Equal(3, pc.numberOfPages);
+		Assert.True(pc.gameObject.activeSelf);
+		sv.contentSize = Vector2.zero;
+		Assert.False(pc.gameObject.activeSelf);
 	}
 
 	[Fact]
 	public void CurrentPageMovesToItsPageAndTellsTarget()
 	{
-		var sv = Scroll(ControlType.MoveHorizontal, new Vector2(1200, 0), s => s.pagingEnabled = true);
+		var sv = Scroll(ControlType.MoveHorizontal, new Vector2(800, 0), s => s.pagingEnabled = true);
 		sv.SetCurrentPageAnimated(2);
 		EngineLoop.Run(0.1f);
 		Assert.InRange(Pos.x, -700, -50);
@@ -334,18 +337,21 @@ public class ScrollTests : EngineTest
 		Assert.Contains("row7", target.got);
 	}
 
+	// The table may have moved since it was loaded (y): the rows go with it.
 	[Theory]
-	[InlineData(false)]
-	[InlineData(true)]
-	public void SetRowHeightRestacksTheLaterRows(bool animated)
+	[InlineData(false, 0)]
+	[InlineData(false, 60)]
+	[InlineData(true, 60)]
+	public void SetRowHeightRestacksTheLaterRows(bool animated, float y)
 	{
 		var tv = Table();
+		tv.transform.position = new Vector3(0, y, 0);
 		tv.SetRowHeight(2, 200, animated);
 		EngineLoop.Run(0.4f);
 		Assert.Equal(200, tv.cells[2].height);
-		Assert.Equal(-75, tv.cells[2].transform.position.y, 3);
-		Assert.Equal(-285, tv.cells[3].transform.position.y, 3);
-		Assert.Equal(-285 - 110 * 16, tv.cells[19].transform.position.y, 3);
+		Assert.Equal(y - 75, tv.cells[2].transform.position.y, 3);
+		Assert.Equal(y - 285, tv.cells[3].transform.position.y, 3);
+		Assert.Equal(y - 285 - 110 * 16, tv.cells[19].transform.position.y, 3);
 		content.GetComponent<TouchMove>().contentOffset = new Vector2(0, 9999);
 		Assert.Equal(2300 - 300, Pos.y, 3);
 	}
@@ -439,6 +445,26 @@ public class ScrollTests : EngineTest
 		me.RemoveGameObject(a, true);
 		EngineLoop.Step();
 		Assert.Equal(new Vector3(10, 20, z), a.transform.position);
+		Input.gyro.rotationRate = Vector3.zero;
+	}
+
+	// An unset list entry or first background is passed over; each object keeps its own start.
+	[Fact]
+	public void GyroPassesOverUnsetObjects()
+	{
+		Input.gyro.rotationRate = new Vector3(-4, 10, 0);
+		var me = new GameObject("motion").AddComponent<MotionEffect>();
+		GameObject a = new GameObject("a"), b = new GameObject("b"), bg2 = new GameObject("bg2");
+		a.transform.position = new Vector3(10, 20, 0);
+		b.transform.position = new Vector3(-30, 0, 0);
+		me.floatingObjects = new List<GameObject> { null, a, b };
+		me.backgroundObject2 = bg2;
+		EngineLoop.Step();
+		Assert.Equal(new Vector3(15, 22, 0), a.transform.position);
+		Assert.Equal(new Vector3(-25, 2, 0), b.transform.position);
+		Assert.Equal(new Vector3(-5, -2, 0), bg2.transform.position);
+		me.RemoveGameObject(b, true);
+		Assert.Equal(new Vector3(-30, 0, 0), b.transform.position);
 		Input.gyro.rotationRate = Vector3.zero;
 	}
 }
