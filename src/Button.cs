@@ -231,10 +231,10 @@ public class Button : View
 					Rect spriteArea = _spriteHighlighted.textureRect;
 					
 					spriteUVs = new Vector2[4];
-					spriteUVs[0] = new Vector2(spriteArea.x/texture.width, spriteArea.y/texture.height);
-					spriteUVs[1] = new Vector2(spriteArea.x/texture.width, (spriteArea.y+spriteArea.height)/texture.height);
-					spriteUVs[2] = new Vector2((spriteArea.x+spriteArea.width)/texture.width, (spriteArea.y+spriteArea.height)/texture.height);
-					spriteUVs[3] = new Vector2((spriteArea.x+spriteArea.width)/texture.width, spriteArea.y/texture.height);
+					spriteUVs[0] = new Vector2(spriteArea.x/textureHighlighted.width, spriteArea.y/textureHighlighted.height);
+					spriteUVs[1] = new Vector2(spriteArea.x/textureHighlighted.width, (spriteArea.y+spriteArea.height)/textureHighlighted.height);
+					spriteUVs[2] = new Vector2((spriteArea.x+spriteArea.width)/textureHighlighted.width, (spriteArea.y+spriteArea.height)/textureHighlighted.height);
+					spriteUVs[3] = new Vector2((spriteArea.x+spriteArea.width)/textureHighlighted.width, spriteArea.y/textureHighlighted.height);
 					
 					UpdateMesh();
 				}
@@ -261,10 +261,10 @@ public class Button : View
 					Rect spriteArea = _spriteDisabled.textureRect;
 					
 					spriteUVs = new Vector2[4];
-					spriteUVs[0] = new Vector2(spriteArea.x/texture.width, spriteArea.y/texture.height);
-					spriteUVs[1] = new Vector2(spriteArea.x/texture.width, (spriteArea.y+spriteArea.height)/texture.height);
-					spriteUVs[2] = new Vector2((spriteArea.x+spriteArea.width)/texture.width, (spriteArea.y+spriteArea.height)/texture.height);
-					spriteUVs[3] = new Vector2((spriteArea.x+spriteArea.width)/texture.width, spriteArea.y/texture.height);
+					spriteUVs[0] = new Vector2(spriteArea.x/textureDisabled.width, spriteArea.y/textureDisabled.height);
+					spriteUVs[1] = new Vector2(spriteArea.x/textureDisabled.width, (spriteArea.y+spriteArea.height)/textureDisabled.height);
+					spriteUVs[2] = new Vector2((spriteArea.x+spriteArea.width)/textureDisabled.width, (spriteArea.y+spriteArea.height)/textureDisabled.height);
+					spriteUVs[3] = new Vector2((spriteArea.x+spriteArea.width)/textureDisabled.width, spriteArea.y/textureDisabled.height);
 					
 					UpdateMesh();
 				}
@@ -626,8 +626,7 @@ public class Button : View
 	public Texture2D textureDisabled{
 		set{
 			_textureDisabled = value;
-			if(!_buttonEnabled 
-				&& _textureDisabled != null)
+			if(!_buttonEnabled)
 			{
 				if(value != null)
 				{
@@ -635,7 +634,7 @@ public class Button : View
 				}
 				else
 				{
-					GetComponent<Renderer>().sharedMaterial.mainTexture = clearTexture;		
+					highlighted = highlighted;
 				}
 			}
 
@@ -697,6 +696,10 @@ public class Button : View
 		
 		if(GetComponent<Renderer>().sharedMaterial == null || forceCreate)
 		{
+			if(meshType != MeshType.Sprite)
+			{
+				DestroyImmediate(GetComponent<Renderer>().sharedMaterial);
+			}
 			GetComponent<Renderer>().sharedMaterial = new Material(_shader);			
 			
 			if(highlighted)
@@ -1235,10 +1238,12 @@ public class Button : View
             if (www.error != null)
             {
                 Debug.LogWarning("Fail to load image(" + url + ")");
+                www.Dispose();
                 yield break;
 
             }
             this.texture = www.texture;
+            www.Dispose();
             this.texture.wrapMode = TextureWrapMode.Clamp;
 
             if (url.StartsWith("http://") || url.StartsWith("https://"))

@@ -98,10 +98,10 @@ public class ImageView : View
                 if (_highlighted) {
                     var rect = _spriteHighlighted.textureRect;
                     spriteUVs = new Vector2[4];
-                    spriteUVs[0] = new Vector2(rect.x / texture.width, rect.y / texture.height);
-                    spriteUVs[1] = new Vector2(rect.x / texture.width, (rect.y + rect.height) / texture.height);
-                    spriteUVs[2] = new Vector2((rect.x + rect.width) / texture.width, (rect.y + rect.height) / texture.height);
-                    spriteUVs[3] = new Vector2((rect.x + rect.width) / texture.width, rect.y / texture.height);
+                    spriteUVs[0] = new Vector2(rect.x / textureHighlighted.width, rect.y / textureHighlighted.height);
+                    spriteUVs[1] = new Vector2(rect.x / textureHighlighted.width, (rect.y + rect.height) / textureHighlighted.height);
+                    spriteUVs[2] = new Vector2((rect.x + rect.width) / textureHighlighted.width, (rect.y + rect.height) / textureHighlighted.height);
+                    spriteUVs[3] = new Vector2((rect.x + rect.width) / textureHighlighted.width, rect.y / textureHighlighted.height);
 
                     UpdateMesh(true);
                 }
@@ -453,9 +453,11 @@ public class ImageView : View
 			yield return www;
 			if (!string.IsNullOrEmpty (www.error)) {
 				Debug.LogWarning ("Fail to load image(" + url + ")");
+				www.Dispose ();
                 yield break;
 			}
 			texture = www.texture;
+			www.Dispose ();
 
             texture.wrapMode = TextureWrapMode.Clamp;
 			if(url.StartsWith("http://") || url.StartsWith("https://"))

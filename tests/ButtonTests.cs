@@ -296,4 +296,21 @@ public class ButtonTests : EngineTest
 		var m = Mat(b);
 		Assert.Equal(new[] { 1f, 2, 3, 4, 5, 6, 7 }, new[] { "_XOffset", "_YOffset", "_ZOffset", "_ShadowOpacity", "_Alpha", "_Brightness", "_FadeLevel" }.Select(m.GetFloat));
 	}
+
+	// Highlighted and disabled sprites on textures of their own take their UVs from those textures.
+	[Fact]
+	public void SpriteButtonTakesHighlightedAndDisabledUVsFromTheirOwnTextures()
+	{
+		var b = Make();
+		b.meshType = MeshType.Sprite;
+		b.spriteTexture = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 50, 50), Vector2.zero);
+		b.spriteTextureHighlighted = Sprite.Create(new Texture2D(200, 100), new Rect(100, 50, 100, 50), Vector2.zero);
+		b.spriteTextureDisabled = Sprite.Create(new Texture2D(50, 200), new Rect(25, 100, 25, 100), Vector2.zero);
+		var own = new[] { new Vector2(0.5f, 0.5f), new Vector2(1, 1) };
+		b.highlighted = true;
+		Assert.Equal(own, new[] { MeshOf(b).uv[0], MeshOf(b).uv[2] });
+		b.highlighted = false;
+		b.enabled = false;
+		Assert.Equal(own, new[] { MeshOf(b).uv[0], MeshOf(b).uv[2] });
+	}
 }

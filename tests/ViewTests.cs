@@ -588,4 +588,16 @@ public class ViewTests : EngineTest
 		Touch(ScreenPoint(button));
 		Assert.Equal(new[] { "press node" }, cameraProbe.got);
 	}
+
+	// A highlighted sprite on a texture of its own takes its UVs from that texture.
+	[Fact]
+	public void HighlightedSpriteTakesItsUVsFromItsOwnTexture()
+	{
+		var iv = ImageView.Create("s");
+		iv.meshType = MeshType.Sprite;
+		iv.spriteTexture = Sprite.Create(Tex("a", 100, 100), new Rect(0, 0, 50, 50), Vector2.zero);
+		iv.spriteTextureHighlighted = Sprite.Create(Tex("b", 200, 100), new Rect(100, 50, 100, 50), Vector2.zero);
+		iv.highlighted = true;
+		Assert.Equal(new[] { new Vector2(0.5f, 0.5f), new Vector2(1, 1) }, new[] { MeshOf(iv).uv[0], MeshOf(iv).uv[2] });
+	}
 }
