@@ -696,10 +696,6 @@ public class Button : View
 		
 		if(GetComponent<Renderer>().sharedMaterial == null || forceCreate)
 		{
-			if(meshType != MeshType.Sprite)
-			{
-				DestroyImmediate(GetComponent<Renderer>().sharedMaterial);
-			}
 			GetComponent<Renderer>().sharedMaterial = new Material(_shader);			
 			
 			if(highlighted)
