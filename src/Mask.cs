@@ -23,6 +23,9 @@ public class Mask : View
 	[HideInInspector]
 	[SerializeField]
 	private float _depth = 100;
+	
+	// The material maskType made last; a copy made by Instantiate shares it without owning it.
+	private Material _builtMaterial;
 	#endregion
 	#region Properties
 	public MaskType maskType { 
@@ -30,15 +33,19 @@ public class Mask : View
 			return _maskType; 
 		} set {
 			// Every assignment replaces the material with a new one, even when the type is
-			// unchanged.
+			// unchanged; the one the previous assignment made is destroyed.
 			_maskType = value;
 			
+			if(_builtMaterial != null) {
+				DestroyImmediate(_builtMaterial);
+			}
 			if(_maskType == MaskType.Color) {
 				GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Swift/Mask"));
 			} else if(_maskType == MaskType.Texture) {
 				GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Swift/TextureAlphaMask"));
 				GetComponent<Renderer>().sharedMaterial.mainTexture = _texture;
 			}
+			_builtMaterial = GetComponent<Renderer>().sharedMaterial;
 		} 
 	}
 	
@@ -132,12 +139,15 @@ public class Mask : View
 		}
 		
 		Bounds bounds = new Bounds();
-		// These bounds are always centered on the origin at z 0, whatever anchorPoint and depth
-		// are.
-		Vector3 min = new Vector3(-width/2, -height/2, 0);
+		// These bounds enclose the quad: offset by anchorPoint, at -depth.
+		Vector3 min = new Vector3(-anchorPoint.x * width, -anchorPoint.y * height, -depth);
 		bounds.SetMinMax(min, min + new Vector3(width,height,0));
 		mesh.bounds = bounds;
 		
+		if(_builtMesh != null) {
+			DestroyImmediate(_builtMesh);
+		}
+		_builtMesh = mesh;
 		GetComponent<MeshFilter>().mesh = mesh;
 	}
 	#endregion

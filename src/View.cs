@@ -70,6 +70,9 @@ public class View : MonoBehaviour{
     [HideInInspector]
     public float zOffset = -1f;
 
+    // The mesh this view built last; a copy made by Instantiate shares it without owning it.
+    protected Mesh _builtMesh;
+
 
 
     public bool isInScreen{
@@ -450,10 +453,14 @@ public class View : MonoBehaviour{
             mesh.uv = uvs;
             mesh.triangles = ss;
             if(zOrder != 0){
-                Bounds bo = new Bounds();
-                bo.center = new Vector3(this.transform.localPosition.x, this.transform.localPosition.y, zOrder);
+                Bounds bo = mesh.bounds;
+                bo.center = new Vector3(bo.center.x, bo.center.y, zOrder);
                 mesh.bounds = bo;
             }
+            if(_builtMesh != null){
+                DestroyImmediate(_builtMesh);
+            }
+            _builtMesh = mesh;
             GetComponent<MeshFilter>().mesh = mesh;
         }
     }
@@ -472,8 +479,8 @@ public class View : MonoBehaviour{
 	protected Material _AddCachedMaterial(Material mat){
 		if(SWMain._cachedMaterial != null){
 			SWMain._cachedMaterial.Add(mat);
+			Debug.Log(SWMain._cachedMaterial.Count);
 		}
-        Debug.Log(SWMain._cachedMaterial.Count);
 		return null;
 	}
 

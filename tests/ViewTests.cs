@@ -48,6 +48,9 @@ public class ViewTests : EngineTest
 		v.meshType = type;
 		Assert.Equal(new[] { new Vector3(-25, 0, 0), new Vector3(-25, 40, 0), new Vector3(75, 40, 0), new Vector3(75, 0, 0) }, Verts(v));
 		Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, MeshOf(v).triangles);
+		v.transform.localPosition = new Vector3(7, 9, 0);
+		v.zOrder = 5;
+		Assert.Equal(new Bounds(new Vector3(25, 20, 5), new Vector3(100, 40, 0)), MeshOf(v).bounds);
 	}
 
 	[Fact]
@@ -307,8 +310,10 @@ public class ViewTests : EngineTest
 	public void SpriteSetsTheUVsOfItsRect()
 	{
 		var tex = Tex("sheet", 200, 100);
+		SWMain._cachedMaterial = null;
 		var iv = ImageView.Create("s");
 		iv.meshType = MeshType.Sprite;
+		iv.CreateMaterial();
 		iv.spriteTexture = Sprite.Create(tex, new Rect(50, 25, 100, 50), Vector2.zero);
 		Assert.Same(tex, Mat(iv).mainTexture);
 		Assert.Equal(new[] { new Vector2(0.25f, 0.25f), new Vector2(0.25f, 0.75f), new Vector2(0.75f, 0.75f), new Vector2(0.75f, 0.25f) },
@@ -421,11 +426,14 @@ public class ViewTests : EngineTest
 	public void MaskQuadSitsAtItsDepthAndFitsItsTexture()
 	{
 		var m = new GameObject("m").AddComponent<Mask>();
+		var first = MeshOf(m);
 		m.anchorPoint = Vector2.zero;
 		m.width = 100;
 		m.height = 50;
 		m.depth = 30;
 		Assert.Equal(new[] { new Vector3(0, 0, -30), new Vector3(0, 50, -30), new Vector3(100, 50, -30), new Vector3(100, 0, -30) }, Verts(m));
+		Assert.Equal(new Bounds(new Vector3(50, 25, -30), new Vector3(100, 50, 0)), MeshOf(m).bounds);
+		Assert.True(first == null, "the replaced mesh is destroyed");
 		m.texture = Tex("a", 256, 128);
 		m.SizeToFit(2);
 		Assert.Equal(new Vector3(128, 64, -30), Verts(m)[2]);
