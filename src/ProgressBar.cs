@@ -275,6 +275,10 @@ public class ProgressBar : View
 			gameObject.AddComponent<MeshRenderer> ();
 		}
 
+		if (_builtMesh != null) {
+			DestroyImmediate (_builtMesh);
+		}
+		_builtMesh = mesh;
 		GetComponent<MeshFilter> ().mesh = mesh;
 		// Marked dynamic because UpdateProgress rewrites the UVs often.
 		GetComponent<MeshFilter> ().sharedMesh.MarkDynamic ();
