@@ -396,7 +396,7 @@ public class JsonData : IEnumerable
       result += "{\n";
       foreach (string key in jd.objectData.Keys)
       {
-        result += "\"" + key.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\"", "\\\"") + "\":" + _JsonEncode(jd[key]);
+        result += _JsonEncode(new JsonData(key)) + ":" + _JsonEncode(jd[key]);
         result += ",\n";
       }
 

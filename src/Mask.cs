@@ -144,11 +144,7 @@ public class Mask : View
 		bounds.SetMinMax(min, min + new Vector3(width,height,0));
 		mesh.bounds = bounds;
 		
-		if(_builtMesh != null) {
-			DestroyImmediate(_builtMesh);
-		}
-		_builtMesh = mesh;
-		GetComponent<MeshFilter>().mesh = mesh;
+		SetBuiltMesh(mesh);
 	}
 	#endregion
 	#region Action

@@ -275,11 +275,7 @@ public class ProgressBar : View
 			gameObject.AddComponent<MeshRenderer> ();
 		}
 
-		if (_builtMesh != null) {
-			DestroyImmediate (_builtMesh);
-		}
-		_builtMesh = mesh;
-		GetComponent<MeshFilter> ().mesh = mesh;
+		SetBuiltMesh (mesh);
 		// Marked dynamic because UpdateProgress rewrites the UVs often.
 		GetComponent<MeshFilter> ().sharedMesh.MarkDynamic ();
         }else if(meshType == MeshType.Extendable)

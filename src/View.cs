@@ -71,7 +71,7 @@ public class View : MonoBehaviour{
     public float zOffset = -1f;
 
     // The mesh this view built last; a copy made by Instantiate shares it without owning it.
-    protected Mesh _builtMesh;
+    private Mesh _builtMesh;
 
 
 
@@ -457,12 +457,17 @@ public class View : MonoBehaviour{
                 bo.center = new Vector3(bo.center.x, bo.center.y, zOrder);
                 mesh.bounds = bo;
             }
-            if(_builtMesh != null){
-                DestroyImmediate(_builtMesh);
-            }
-            _builtMesh = mesh;
-            GetComponent<MeshFilter>().mesh = mesh;
+            SetBuiltMesh(mesh);
         }
+    }
+
+    // Shows a mesh this view built, destroying the one it built before.
+    protected void SetBuiltMesh(Mesh mesh){
+        if(_builtMesh != null){
+            DestroyImmediate(_builtMesh);
+        }
+        _builtMesh = mesh;
+        GetComponent<MeshFilter>().mesh = mesh;
     }
 
     protected Material _GetCachedMaterial(Texture texture, RenderMode rm){
