@@ -89,16 +89,16 @@ public class ImagePlayer : MonoBehaviour {
             // unchanged and finds nothing again.
             imagePath = imagePath.Substring(0, imagePath.Length - 1);
         }
-        int hehe = 1;
+        int retryIndex = 1;
         while (true)
         {
-            string tempPath = imagePath + hehe;
+            string tempPath = imagePath + retryIndex;
             Texture2D tempTexture = Resources.Load(tempPath) as Texture2D;
             if (tempTexture == null)
                 break;
 
             textureList.Add(tempTexture);
-            hehe++;
+            retryIndex++;
         }
         if (textureList.Count > 0)
             return textureList.ToArray();

@@ -411,15 +411,15 @@ public class ImageView : View
 
 	public static ImageView Create (string name, Texture2D texture = null, Transform parent = null)
 	{
-		var imageView = new GameObject ();
-		imageView.name = name;
-		var c = imageView.AddComponent<ImageView> ();
-		c.texture = texture;
-		c.SizeToFit (1);
+		var go = new GameObject ();
+		go.name = name;
+		var imageView = go.AddComponent<ImageView> ();
+		imageView.texture = texture;
+		imageView.SizeToFit (1);
 		if (parent != null) {
-			c.transform.parent = parent;
+			imageView.transform.parent = parent;
 		}
-		return c;
+		return imageView;
 	}
 	
 	#endregion

@@ -290,8 +290,8 @@ public class SWAnimator : ScriptableObject
     if (changeChildren == true)
     {
 
-      ImageView[] ify = t.GetComponentsInChildren<ImageView>(true);
-      foreach (ImageView image in ify)
+      ImageView[] images = t.GetComponentsInChildren<ImageView>(true);
+      foreach (ImageView image in images)
       {
         if (image.renderMode != RenderMode.RGBA_OPACITY && image.renderMode != RenderMode.CUSTOM)
         {

@@ -143,12 +143,12 @@ using UnityEngine;
                 scrollAbleView = new System.Collections.ArrayList();
             }
 
-            int tempCameraCount;
+            int cameraIndex;
             // Orthographic sort mode orders transparent objects along the view direction instead
             // of by distance to the camera, for every camera.
-            for (tempCameraCount = Camera.allCamerasCount - 1; tempCameraCount >= 0; --tempCameraCount)
+            for (cameraIndex = Camera.allCamerasCount - 1; cameraIndex >= 0; --cameraIndex)
             {
-                Camera.allCameras[tempCameraCount].transparencySortMode = TransparencySortMode.Orthographic;
+                Camera.allCameras[cameraIndex].transparencySortMode = TransparencySortMode.Orthographic;
             }
 
             //Init the main camera parameters
@@ -253,41 +253,41 @@ using UnityEngine;
         public void OnFingerDown(Vector2 pos)
         {
             touchPoint = pos;
-            int tempCameraCount;
+            int cameraIndex;
 
-            for (tempCameraCount = Camera.allCamerasCount - 1; tempCameraCount >= 0; --tempCameraCount)
+            for (cameraIndex = Camera.allCamerasCount - 1; cameraIndex >= 0; --cameraIndex)
             {
                 // Reset each pass, so it is null after the loop when no camera hit anything.
                 touchObject = null;
-                ray = Camera.allCameras[tempCameraCount].ScreenPointToRay(pos);
+                ray = Camera.allCameras[cameraIndex].ScreenPointToRay(pos);
 
                 if (Physics.Raycast(ray, out hit, 99999,
-                    Camera.allCameras[tempCameraCount].cullingMask))
+                    Camera.allCameras[cameraIndex].cullingMask))
                 {
                     if (touchObject == null)
                         touchObject = hit.transform.gameObject;
                 }
 
                 //2D module GameObject Pick,each camera on runtime
-                Vector2 farPos = Camera.allCameras[tempCameraCount].ScreenToWorldPoint(pos);
+                Vector2 farPos = Camera.allCameras[cameraIndex].ScreenToWorldPoint(pos);
                 // The touch is converted to a world point and cast along +z; unlike the 3D cast,
                 // no culling mask filters it.
-                RaycastHit2D hit22 = Physics2D.Raycast(farPos, Vector3.forward, 99999f);
-                if (hit22.transform != null)
+                RaycastHit2D hit2D = Physics2D.Raycast(farPos, Vector3.forward, 99999f);
+                if (hit2D.transform != null)
                 {
                     if (touchObject == null)
                     {
-                        touchObject = hit22.transform.gameObject;
+                        touchObject = hit2D.transform.gameObject;
                     }
-                    else if (touchObject.transform.position.z > hit22.transform.gameObject.transform.position.z)
+                    else if (touchObject.transform.position.z > hit2D.transform.gameObject.transform.position.z)
                     {
-                        touchObject = hit22.transform.gameObject;
+                        touchObject = hit2D.transform.gameObject;
                     }
                 }
 
                 if (touchObject != null)
                 {
-                    touchCamera = Camera.allCameras[tempCameraCount];
+                    touchCamera = Camera.allCameras[cameraIndex];
                     dragButton = touchObject.GetComponent<Button>();
                     isOut = false;
 
@@ -414,16 +414,16 @@ using UnityEngine;
 
                 //2D module GameObject Pick,each camera on runtime
                 Vector2 farPos = Camera.allCameras[i].ScreenToWorldPoint(pos);
-                RaycastHit2D hit22 = Physics2D.Raycast(farPos, Vector3.forward, 99999f);
-                if (hit22.transform != null)
+                RaycastHit2D hit2D = Physics2D.Raycast(farPos, Vector3.forward, 99999f);
+                if (hit2D.transform != null)
                 {
                     if (go == null)
                     {
-                        go = hit22.transform.gameObject;
+                        go = hit2D.transform.gameObject;
                     }
-                    else if (go.transform.position.z > hit22.transform.gameObject.transform.position.z)
+                    else if (go.transform.position.z > hit2D.transform.gameObject.transform.position.z)
                     {
-                        go = hit22.transform.gameObject;
+                        go = hit2D.transform.gameObject;
                     }
                 }
 

@@ -221,12 +221,12 @@ public class SWNetwork : MonoBehaviour
         return System.Text.Encoding.UTF8.GetString(bytes);
     }
 
-    private static byte[] GetBytes2(string str)
+    private static byte[] Base64ToBytes(string str)
     {
         return Convert.FromBase64String(str);
     }
 
-    private static string GetString2(byte[] bytes)
+    private static string BytesToBase64(byte[] bytes)
     {
         return Convert.ToBase64String(bytes);
     }
@@ -269,7 +269,7 @@ public class SWNetwork : MonoBehaviour
             }
             else if (item["Type"].ToString() == "System.Byte[]")
             {
-                parameters[index] = SWNetwork.GetBytes2(item["Value"].ToString());
+                parameters[index] = SWNetwork.Base64ToBytes(item["Value"].ToString());
             }
             else if (item["Type"].ToString() == "UnityEngine.Texture2D")
             {
@@ -319,7 +319,7 @@ public class SWNetwork : MonoBehaviour
             }
             else if (entry["Type"].ToString() == "System.Byte[]")
             {
-                entry["Value"] = new JsonData(SWNetwork.GetString2((byte[])args[index]));
+                entry["Value"] = new JsonData(SWNetwork.BytesToBase64((byte[])args[index]));
             }
             else if (entry["Type"].ToString() == "UnityEngine.Texture2D")
             {

@@ -162,13 +162,13 @@ public class ScrollView : MonoBehaviour
 			//上面的遮罩
 			GameObject mask = new GameObject ();
 			mask.name = "MaskTop";
-			Mask imgView = mask.AddComponent<Mask> ();
-			imgView.width = (int)touchArea.size.x;
-			imgView.height = 1440;//根据实际需求改变
-			imgView.transform.parent = transform;
-			imgView.depth = depth;
-			imgView.transform.localPosition = new Vector3(touchArea.transform.localPosition.x + touchArea.center.x,
-			                                              touchArea.transform.localPosition.y + touchArea.center.y +(touchArea.size.y+imgView.height)/2, 
+			Mask topMask = mask.AddComponent<Mask> ();
+			topMask.width = (int)touchArea.size.x;
+			topMask.height = 1440;//根据实际需求改变
+			topMask.transform.parent = transform;
+			topMask.depth = depth;
+			topMask.transform.localPosition = new Vector3(touchArea.transform.localPosition.x + touchArea.center.x,
+			                                              touchArea.transform.localPosition.y + touchArea.center.y +(touchArea.size.y+topMask.height)/2, 
 			                                              0);
 			// The collider is centred at -depth, so it sits at the touch area's z and catches
 			// touches that fall outside the area.
@@ -181,14 +181,14 @@ public class ScrollView : MonoBehaviour
 			//下面的遮罩
 			GameObject mask1 = new GameObject ();
 			mask1.name = "MaskBottom";
-			Mask imgView1 = mask1.AddComponent<Mask> ();
-			imgView1.width = (int)touchArea.size.x;
-			imgView1.height = 1440;//根据实际需求改变
-			imgView1.transform.parent = transform;
-			imgView1.depth = depth;
-			imgView1.transform.localPosition = new Vector3(touchArea.transform.localPosition.x + touchArea.center.x,
-			                                               touchArea.transform.localPosition.y + touchArea.center.y - (touchArea.size.y+imgView1.height)/2 , 
-			                                               0);
+			Mask bottomMask = mask1.AddComponent<Mask> ();
+			bottomMask.width = (int)touchArea.size.x;
+			bottomMask.height = 1440;//根据实际需求改变
+			bottomMask.transform.parent = transform;
+			bottomMask.depth = depth;
+			bottomMask.transform.localPosition = new Vector3(touchArea.transform.localPosition.x + touchArea.center.x,
+			                                                 touchArea.transform.localPosition.y + touchArea.center.y - (touchArea.size.y+bottomMask.height)/2 , 
+			                                                 0);
 
 			if(blockTouchOutSide){
 				bc = mask1.AddComponent<BoxCollider> ();
@@ -202,21 +202,21 @@ public class ScrollView : MonoBehaviour
 			//左边遮罩
 			GameObject mask = new GameObject ();
 			mask.name = "MaskLeft";
-			Mask imgView = mask.AddComponent<Mask> ();
-			imgView.width = 1440;//根据实际需求改变
+			Mask leftMask = mask.AddComponent<Mask> ();
+			leftMask.width = 1440;//根据实际需求改变
 			// In free mode the side masks are 1440 tall and also cover the corners; in horizontal
 			// mode they match the area's height.
 			if(tm.controlType == ControlType.MoveHorizontal)
 			{
-				imgView.height = (int)touchArea.size.y;
+				leftMask.height = (int)touchArea.size.y;
 			}else{
-				imgView.height = 1440;
+				leftMask.height = 1440;
 			}
-			imgView.transform.parent = transform;
-			imgView.depth = depth;
-			imgView.transform.localPosition = new Vector3(touchArea.transform.localPosition.x + touchArea.center.x-(touchArea.size.x+imgView.width)/2,
-			                                              touchArea.transform.localPosition.y + touchArea.center.y, 
-			                                              0);
+			leftMask.transform.parent = transform;
+			leftMask.depth = depth;
+			leftMask.transform.localPosition = new Vector3(touchArea.transform.localPosition.x + touchArea.center.x-(touchArea.size.x+leftMask.width)/2,
+			                                               touchArea.transform.localPosition.y + touchArea.center.y, 
+			                                               0);
 			if(blockTouchOutSide){
 				bc = mask.AddComponent<BoxCollider> ();
 				bc.center = new Vector3 (0, 0, -depth);
@@ -225,19 +225,19 @@ public class ScrollView : MonoBehaviour
 			//右面的遮罩
 			GameObject mask1 = new GameObject ();
 			mask1.name = "MaskRight";
-			Mask imgView1 = mask1.AddComponent<Mask> ();
-			imgView1.width = 1440;//根据实际需求改变
+			Mask rightMask = mask1.AddComponent<Mask> ();
+			rightMask.width = 1440;//根据实际需求改变
 			if(tm.controlType == ControlType.MoveHorizontal)
 			{
-				imgView1.height = (int)touchArea.size.y;
+				rightMask.height = (int)touchArea.size.y;
 			}else{
-				imgView1.height = 1440;
+				rightMask.height = 1440;
 			}
-			imgView1.transform.parent = transform;
-			imgView1.depth = depth;
-			imgView1.transform.localPosition = new Vector3(touchArea.transform.localPosition.x + touchArea.center.x + (touchArea.size.x+imgView1.width)/2 , 
-			                                               touchArea.transform.localPosition.y + touchArea.center.y, 
-			                                               0);
+			rightMask.transform.parent = transform;
+			rightMask.depth = depth;
+			rightMask.transform.localPosition = new Vector3(touchArea.transform.localPosition.x + touchArea.center.x + (touchArea.size.x+rightMask.width)/2 , 
+			                                                touchArea.transform.localPosition.y + touchArea.center.y, 
+			                                                0);
 			if(blockTouchOutSide){
 				bc = mask1.AddComponent<BoxCollider> ();
 				bc.center = new Vector3 (0, 0, -depth);

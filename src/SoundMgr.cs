@@ -129,7 +129,7 @@ public class SoundMgr : MonoBehaviour {
 		// have been loaded.
 		JsonData config = soundConfig[soundName];
 		if(config != null){
-			return PlaySoundClip2(soundClip, loop, soundName, track);
+			return PlaySoundClipWithConfig(soundClip, loop, soundName, track);
 		}
 		else{
 			return PlaySoundClip(soundClip, loop, track);
@@ -212,7 +212,7 @@ public class SoundMgr : MonoBehaviour {
 	}
 	
 	// 음원을 설정해 soundClip에 있는 음원을 재생하는 함수
-	static AudioClip PlaySoundClip2(AudioClip soundClip, bool loop = false, string soundPath = "", string track = "") {
+	static AudioClip PlaySoundClipWithConfig(AudioClip soundClip, bool loop = false, string soundPath = "", string track = "") {
 		StopSoundTrack(track);
 		AudioSource audioSource = GetAudioSourceFromTrack(track);
 		if(audioSource == null){

@@ -153,12 +153,12 @@ public class TableView : UnityEngine.MonoBehaviour {
 							iv.CreateMaterial(true);
 						}
 					
-                        Button[] lbs = cell.GetComponentsInChildren<Button>();
-                        foreach (Button lb in lbs) {
-							if(lb.texture){
-                                cell.staticComponent.Add(lb);
+                        Button[] buttons = cell.GetComponentsInChildren<Button>();
+                        foreach (Button button in buttons) {
+							if(button.texture){
+                                cell.staticComponent.Add(button);
 							}
-                            lb.CreateMaterial(true);
+                            button.CreateMaterial(true);
                         }
                         cell._hasNewMaterial = true;
                     }
@@ -177,10 +177,10 @@ public class TableView : UnityEngine.MonoBehaviour {
 						}
 					}
 					
-                    Button[] lbs = cell.GetComponentsInChildren<Button>();
-                    foreach (Button lb in lbs) {
-						if(!cell.staticComponent.Contains(lb)){
-                        	lb.texture = null;
+                    Button[] buttons = cell.GetComponentsInChildren<Button>();
+                    foreach (Button button in buttons) {
+						if(!cell.staticComponent.Contains(button)){
+                        	button.texture = null;
 						}
                     }
                     cell._isSetuped = false;

@@ -561,30 +561,30 @@ public class TextField : MonoBehaviour
         while (true)
         {
             blink = !blink;
-            string colorStr = "<color=#" + TextureUtility.EncodeColor(cursorColor) + ">|</color>";
-            string colorStr2 = ("<color=#ffffff00>|</color>");
+            string visibleCursor = "<color=#" + TextureUtility.EncodeColor(cursorColor) + ">|</color>";
+            string hiddenCursor = "<color=#ffffff00>|</color>";
             if (!isInPlaceHolder)
             {
                 if (blink)
                 {
-                    _textMesh.text = currentText + colorStr;
+                    _textMesh.text = currentText + visibleCursor;
                 }
                 else
                 {
-                    _textMesh.text = currentText + colorStr2;
+                    _textMesh.text = currentText + hiddenCursor;
                 }
             }
             else
             {
                 if (blink)
                 {
-                    _textMesh.text = colorStr;
+                    _textMesh.text = visibleCursor;
                 }
                 else
                 {
-                    if (_textMesh.text.StartsWith(colorStr))
+                    if (_textMesh.text.StartsWith(visibleCursor))
                     {
-                        _textMesh.text = colorStr2;
+                        _textMesh.text = hiddenCursor;
                     }
                 }
             }

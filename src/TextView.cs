@@ -111,18 +111,18 @@ public class TextView : MonoBehaviour
     public TextAlignment textAlignment {
         get { return _textAlignment; }
         set {
-            float selfY = 0;
-            float selfX = 0;
+            float colliderCenterY = 0;
+            float colliderCenterX = 0;
             GetComponent<Renderer>().sharedMaterial.SetVector("_Rect", new Vector4(0, -height, 0, 0));
             this.moveStartY = 0f;
-            selfY = -height / 2;
+            colliderCenterY = -height / 2;
             if (value == TextAlignment.Left) {
-                selfX = width / 2f;
+                colliderCenterX = width / 2f;
             }
             else if (value == TextAlignment.Right) {
-                selfX = -width / 2f;
+                colliderCenterX = -width / 2f;
             }
-            GetComponent<BoxCollider>().center = new Vector2(selfX, selfY);
+            GetComponent<BoxCollider>().center = new Vector2(colliderCenterX, colliderCenterY);
             
             GetComponent<Renderer>().sharedMaterial.SetFloat("_ScreenHeight", ProjectSettings.SceneHeight / 2);
             scrollOffset = scrollOffset;
@@ -832,14 +832,14 @@ public class TextView : MonoBehaviour
         _pos.y += lineHeight * _size / 2;
         _pos.x /= this.transform.lossyScale.x;
         _pos.y /= this.transform.lossyScale.y;
-        float v = 999f;
+        float nearestDistance = 999f;
         int smallestInx = -1;
         for(int i = 0; i < characterPositions.Count; i++) {
             var charPos = (Vector2)characterPositions[i];
             charPos.x -= charSpacing * _size / 2;
 			float d = Vector2.Distance(_pos, charPos);
-            if(d < v) {
-                v = d;
+            if(d < nearestDistance) {
+                nearestDistance = d;
                 smallestInx = i;
             }
         }

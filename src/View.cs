@@ -302,7 +302,7 @@ public class View : MonoBehaviour{
             var mesh = new Mesh();
             Vector3[] vs = null;
             Vector2[] uvs = null;
-            int[] ss = null;
+            int[] triangles = null;
             if(meshType == MeshType.Simple){
                 vs =  new Vector3[]{
                  new Vector3(- anchorPoint.x * width, - anchorPoint.y * height, 0), 
@@ -316,7 +316,7 @@ public class View : MonoBehaviour{
                      new Vector2(1, 1),
                      new Vector2(1, 0),
                     };
-                 ss = new int[]{0, 1, 2, 0, 2, 3};
+                 triangles = new int[]{0, 1, 2, 0, 2, 3};
             }else if(meshType == MeshType.Sprite){
                 vs =  new Vector3[]{
                  new Vector3(- anchorPoint.x * width, - anchorPoint.y * height, 0), 
@@ -334,7 +334,7 @@ public class View : MonoBehaviour{
                      new Vector2(1, 0),
                     };
                 }
-                 ss = new int[]{0, 1, 2, 0, 2, 3};
+                 triangles = new int[]{0, 1, 2, 0, 2, 3};
             }else if(meshType == MeshType.Extendable){
                 if(extendFixedWidth < 0){
                     extendFixedWidth = 0;
@@ -394,7 +394,7 @@ public class View : MonoBehaviour{
                     new Vector2(1, yRate),
                     new Vector2(1, 0),
                     };
-                 ss = new int[]{
+                 triangles = new int[]{
                     //1
                     0,4,1,4,5,1,
                     //2
@@ -420,7 +420,7 @@ public class View : MonoBehaviour{
                 }
                 vs = new Vector3[ellipseFans + 1];
                 uvs = new Vector2[ellipseFans + 1];
-                ss = new int[ellipseFans * 3];
+                triangles = new int[ellipseFans * 3];
 
                 vs[0] = new Vector3((0.5f - anchorPoint.x) * width, (0.5f - anchorPoint.y) * height, 0);
                 uvs[0] = new Vector2(0.5f, 0.5f);
@@ -444,14 +444,14 @@ public class View : MonoBehaviour{
                         uvs[i + 1] = new Vector2(0.5f + Mathf.Cos(i * 2 * Mathf.PI / ellipseFans) / 2, 
                         0.5f + Mathf.Sin(i * 2 * Mathf.PI / ellipseFans) / 2);
                     }
-                    ss[i * 3] = 0;
-                    ss[i * 3 + 1] = (i + 1) % ellipseFans + 1;
-                    ss[i * 3 + 2] = i + 1;
+                    triangles[i * 3] = 0;
+                    triangles[i * 3 + 1] = (i + 1) % ellipseFans + 1;
+                    triangles[i * 3 + 2] = i + 1;
                 }
             }
             mesh.vertices = vs;
             mesh.uv = uvs;
-            mesh.triangles = ss;
+            mesh.triangles = triangles;
             if(zOrder != 0){
                 Bounds bo = mesh.bounds;
                 bo.center = new Vector3(bo.center.x, bo.center.y, zOrder);
