@@ -26,8 +26,7 @@ public class AppPrefs : MonoBehaviour {
     }
 
     static void SaveData(){
-        string s = filePath;
-        File.WriteAllText(s, jd.JsonEncode());
+        File.WriteAllText(filePath, jd.JsonEncode());
     }
 
     public static bool HasKey(string key){
@@ -177,7 +176,6 @@ public class AppPrefs : MonoBehaviour {
     }
 
     public static string ExportData(){
-        var jd = AppPrefs.jd;
         return jd.JsonEncode(); 
     }
 

@@ -39,17 +39,17 @@ public class Button : View
 	
 	[HideInInspector] bool animated = false;
 
-	[HideInInspector][SerializeField]float _opacity = (float)1;
+	[HideInInspector][SerializeField]float _opacity = 1;
 	
 	[HideInInspector][SerializeField] float _brightness = (float).5;
-	[HideInInspector][SerializeField] float _fadeLevel = (float)1;
+	[HideInInspector][SerializeField] float _fadeLevel = 1;
 	[HideInInspector][SerializeField] float _shadowOpacity = (float).5;
 
 	[SerializeField][HideInInspector] float _shadowOffsetX = (float).02;
 	[SerializeField][HideInInspector] float _shadowOffsetY = (float)-.02;
 	[SerializeField][HideInInspector] float _shadowOffsetZ = (float).05;
 
-	[SerializeField][HideInInspector] Color _tintColor = new Color((float)1, (float)1, (float)1, (float)1);	
+	[SerializeField][HideInInspector] Color _tintColor = Color.white;	
 	[SerializeField][HideInInspector] bool _buttonEnabled = true;
 	
 	[HideInInspector] public bool buttonLockEnabled = true;
@@ -836,7 +836,7 @@ public class Button : View
 		animated = true;
 	}
 	
-	public void SizeToFit(float s = (float)1){
+	public void SizeToFit(float s = 1){
 		sizeForFit = s;
 		
 		if(GetComponent<Renderer>().sharedMaterial.mainTexture != null)
@@ -849,7 +849,7 @@ public class Button : View
 			}
 			else
 			{
-				_size = new Vector2((float)GetComponent<Renderer>().sharedMaterial.mainTexture.width,(float)GetComponent<Renderer>().sharedMaterial.mainTexture.height);
+				_size = new Vector2(GetComponent<Renderer>().sharedMaterial.mainTexture.width,GetComponent<Renderer>().sharedMaterial.mainTexture.height);
 				
 				width = _size.x/s;
 				height = _size.y/s;

@@ -56,10 +56,8 @@ public class JSON
   /// exception.
   /// </summary>
   public static JsonData JsonDecodeFromFile(string jsonFilePath) {
-    string jsonString = null;
     try {
-      jsonString = File.ReadAllText(jsonFilePath);
-      return JsonDecode(jsonString); 
+      return JsonDecode(File.ReadAllText(jsonFilePath));
     } catch {
     }
     return null;
@@ -77,9 +75,7 @@ public class JSON
     {
       char[] json = jsonString.ToCharArray();
       int index = 0;
-      JsonData data = ParseValue(json, ref index, ref success);
-
-      return data;
+      return ParseValue(json, ref index, ref success);
     }
     return null;
   }
@@ -179,12 +175,10 @@ public class JSON
     switch (LookAhead(json, index)) {
       case TOKEN_STRING:
         string s = ParseString(json, ref index, ref success);
-        JsonData v1 = new JsonData(s);
-        return v1;
+        return new JsonData(s);
       case TOKEN_NUMBER:
         double n = ParseNumber(json, ref index, ref success);
-        JsonData v2 = new JsonData(n);
-        return v2;
+        return new JsonData(n);
       case TOKEN_CURLY_OPEN:
         return ParseObject(json, ref index, ref success);
       case TOKEN_SQUARED_OPEN:

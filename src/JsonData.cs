@@ -110,7 +110,7 @@ public class JsonData : IEnumerable
   public JsonData(Enum enumValue)
   {
     type = JsonType.STRING;
-    SetString(((Enum)enumValue).ToString());
+    SetString(enumValue.ToString());
   }
 
   /// <summary>
@@ -155,9 +155,8 @@ public class JsonData : IEnumerable
     type = JsonType.ARRAY;
 
     arrayData = new List<JsonData>();
-    foreach (float d in list)
+    foreach (float f in list)
     {
-      float f = (float) d;
       AddToArray(new JsonData(f));
     }
   }
@@ -167,9 +166,8 @@ public class JsonData : IEnumerable
     type = JsonType.ARRAY;
 
     arrayData = new List<JsonData>();
-    foreach (int d in list)
+    foreach (int i in list)
     {
-      int i = (int) d;
       AddToArray(new JsonData(i));
     }
   }
@@ -179,9 +177,8 @@ public class JsonData : IEnumerable
     type = JsonType.ARRAY;
 
     arrayData = new List<JsonData>();
-    foreach (bool d in list)
+    foreach (bool b in list)
     {
-      bool b = (bool) d;
       AddToArray(new JsonData(b));
     }
   }
@@ -202,9 +199,8 @@ public class JsonData : IEnumerable
     type = JsonType.ARRAY;
 
     arrayData = new List<JsonData>();
-    foreach (float d in list)
+    foreach (float f in list)
     {
-      float f = (float) d;
       AddToArray(new JsonData(f));
     }
   }
@@ -214,9 +210,8 @@ public class JsonData : IEnumerable
     type = JsonType.ARRAY;
 
     arrayData = new List<JsonData>();
-    foreach (int d in list)
+    foreach (int i in list)
     {
-      int i = (int) d;
       AddToArray(new JsonData(i));
     }
   }
@@ -226,9 +221,8 @@ public class JsonData : IEnumerable
     type = JsonType.ARRAY;
 
     arrayData = new List<JsonData>();
-    foreach (bool d in list)
+    foreach (bool b in list)
     {
-      bool b = (bool) d;
       AddToArray(new JsonData(b));
     }
   }

@@ -277,7 +277,7 @@ public class Label : MonoBehaviour
 		set {
 			float colliderCenterX= 0;
 			float colliderCenterY = 0;
-			_textMesh.anchor = (TextAnchor)value;
+			_textMesh.anchor = value;
 			
 			if(fitArea) {
 				// Right Side Area

@@ -81,7 +81,7 @@ public class Language {
 		}
 		
 		if (finalValue[currentLanguage]== null) {
-			return finalValue[supportedLanguageArray[0].ToString()].ToString();	
+			return finalValue[supportedLanguageArray[0]].ToString();	
 		}
 		
 		return finalValue[currentLanguage].ToString();
@@ -111,7 +111,7 @@ public class Language {
 		if (finalValue[currentLanguage+ "_size"]== null) {
 			return -1f;
 		}
-		return (float)finalValue[currentLanguage+ "_size"].ToFloat();
+		return finalValue[currentLanguage+ "_size"].ToFloat();
 	}
 	
 	//Return the font-style by specified language

@@ -28,7 +28,7 @@ public class Model : MonoBehaviour {
 				DestroyImmediate(_model2);
 			}
 			
-			GameObject obj = Instantiate(_model) as GameObject;
+			GameObject obj = Instantiate(_model);
 			// Strips the seven-character "(Clone)" suffix Unity appends to instantiated names and
 			// prefixes an underscore.
 			obj.name = "_" + obj.name.Substring(0, obj.name.Length-7);

@@ -6,7 +6,7 @@ public class Rhythm : MonoBehaviour {
 	//Play Rhythm
 	public static IEnumerator StartRhythm(GameObject target, string callbackMethod, float[][] rhythm, float speed, int measureBeatCount) {
 		ArrayList timeArray= new ArrayList();
-		float beatTime = (float)60 / (float)speed;
+		float beatTime = 60f / speed;
 		for (int i= 0; i< rhythm.Length; i++) {
 			for (int j= 0; j< rhythm[i].Length; j++) {
 				float t= rhythm[i][j]-1;

@@ -122,7 +122,7 @@ using UnityEngine;
             // settings.
             if (!created && Application.isPlaying)
             {
-                Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+                Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
                 created = true;
 

@@ -127,7 +127,6 @@ public class SWNetwork : MonoBehaviour
         {
         }
         SWNetwork.sharedSWNetwork = null;
-        return;
     }
 
     private void StopConnecting()
@@ -137,7 +136,6 @@ public class SWNetwork : MonoBehaviour
             base.StopCoroutine(this.connectCoroutine);
             this.connectCoroutine = null;
         }
-        return;
     }
 
     private static bool ArraysEqual(HostInfo[] a1, HostInfo[] a2)
@@ -208,7 +206,6 @@ public class SWNetwork : MonoBehaviour
         {
         }
         SWNetwork.sharedSWNetwork = null;
-        return;
     }
 
     private static byte[] GetBytes(string str)
@@ -286,7 +283,6 @@ public class SWNetwork : MonoBehaviour
             parameters[(parameters.Length - 1)] = info.sender;
         }
         method.Invoke(component, parameters);
-        return;
     }
 
     public static void RPC(RPCMode mode, string gameObjectName, string scriptName, string methodName, params object[] args)
@@ -334,13 +330,11 @@ public class SWNetwork : MonoBehaviour
         }
         var view = SWNetwork.sharedSWNetwork.GetComponent<NetworkView>();
         view.RPC("CallRPC", mode, new object[]{gameObjectName, scriptName, methodName, SWNetwork.GetBytes(list.JsonEncode())});
-        return;
     }
 
     private void OnConnectedToServer()
     {
         UnityEngine.Debug.Log("Connected to server");
-        return;
     }
 
     public delegate void ListHostDelegate(HostInfo[] hostList);

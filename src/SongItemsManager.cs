@@ -118,7 +118,7 @@ public class SongItemsManager : MonoBehaviour
 		songItems = new List<SongItemAccessor>();
 		for (int i = 0; i < songInfos.Count; i++)
 		{
-			var go = GameObject.Instantiate(songItemTemplate) as GameObject;
+			var go = GameObject.Instantiate(songItemTemplate);
 			go.transform.parent = this.transform;
 			go.transform.localPosition = new Vector3(i * unitWidth, 0.0f, 0.0f);
 

@@ -11,15 +11,14 @@ public class SongsLoader : MonoBehaviour
 			Debug.LogError("Need to assign song manager.");
 		}
 
-		GameObject manager = null;
-		manager = songManagers[0];
+		GameObject manager = songManagers[0];
 
 		if (manager == null)
 		{
 			Debug.LogError("Something bad happened");
 		}
 
-		var songManager = Instantiate(manager) as GameObject;
+		var songManager = Instantiate(manager);
 		songManager.transform.parent = this.transform;
 		songManager.transform.localPosition = Vector3.zero;
 	}

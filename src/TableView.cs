@@ -114,7 +114,7 @@ public class TableView : UnityEngine.MonoBehaviour {
         _cellArray = new TableViewCell[rowCount];
         float currentY = 0;
         for (int rowIndex = 0; rowIndex < rowCount; rowIndex++) {
-            UnityEngine.GameObject tableViewCellClone = Instantiate(tableViewCell) as UnityEngine.GameObject;
+            UnityEngine.GameObject tableViewCellClone = Instantiate(tableViewCell);
 			_cellArray[rowIndex] = tableViewCellClone.GetComponent<TableViewCell>(); 		
             tableViewCellClone.transform.parent = cellsParent;
             tableViewCellClone.name = "row" + rowIndex;

@@ -422,13 +422,11 @@ public class TextField : MonoBehaviour
     {
         get
         {
-            TextMesh textMesh = this.GetComponent<TextMesh>();
-            return textMesh.fontSize;
+            return this.GetComponent<TextMesh>().fontSize;
         }
         set
         {
-            TextMesh textMesh = this.GetComponent<TextMesh>();
-            textMesh.fontSize = value;
+            this.GetComponent<TextMesh>().fontSize = value;
         }
     }
 
@@ -437,13 +435,11 @@ public class TextField : MonoBehaviour
     {
         get
         {
-            TextMesh textMesh = GetComponent<TextMesh>();
-            return textMesh.font;
+            return GetComponent<TextMesh>().font;
         }
         set
         {
-            TextMesh textMesh = GetComponent<TextMesh>();
-            textMesh.font = value;
+            GetComponent<TextMesh>().font = value;
             GetComponent<Renderer>().sharedMaterial.mainTexture = value.material.mainTexture;
         }
     }

@@ -652,8 +652,7 @@ public class TextView : MonoBehaviour
         if (_selectRange.endIndex > characterPositions.Count - 1) {
             _selectRange.endIndex = characterPositions.Count - 1;
         }
-        SelectRange tmp = this.selectRange;
-        if (tmp.startIndex < this.selectRange.endIndex && this.text.Length > 0) {
+        if (this.selectRange.startIndex < this.selectRange.endIndex && this.text.Length > 0) {
             var sPos = (Vector2)characterPositions[this.selectRange.startIndex];
             var ePos = (Vector2)characterPositions[this.selectRange.endIndex];
             var mesh = this.gameObject.GetComponent<MeshFilter>().sharedMesh;

@@ -545,9 +545,9 @@ public class View : MonoBehaviour{
 		for(int j = 0; j < loopCount; j ++){
 			for(int i = 0; i < imageList.Length; i ++){
 				if(loopType == ImageLoopType.AAA || j % 2 == 0){
-					mat.mainTexture = (Texture2D)imageList[i];
+					mat.mainTexture = imageList[i];
 				}else{
-					mat.mainTexture = (Texture2D)imageList[imageList.Length - i - 1];
+					mat.mainTexture = imageList[imageList.Length - i - 1];
 				}
 				
 				yield return new WaitForSeconds(timeBetween);
@@ -557,15 +557,14 @@ public class View : MonoBehaviour{
 		if(lastFrame == ImageLastFrame.Clear){
 			mat.mainTexture = clearTexture;
 		}else if(lastFrame == ImageLastFrame.First){
-			mat.mainTexture = (Texture2D)imageList[0];
+			mat.mainTexture = imageList[0];
 		}else if(lastFrame == ImageLastFrame.Last){
-			mat.mainTexture = (Texture2D)imageList[imageList.Length - 1];
+			mat.mainTexture = imageList[imageList.Length - 1];
 		}
 	}
 
     public static View Create(string name = "view"){
         GameObject g = new GameObject(name);
-        View v = g.AddComponent<View>();
-        return v;
+        return g.AddComponent<View>();
     }
 }

@@ -89,7 +89,7 @@ namespace UnityEngine
 			root.transform.localRotation = src.transform.localRotation;
 			root.transform.localScale = src.transform.localScale;
 			foreach (var pair in map.ToList())
-				if (pair.Key is GameObject g) ((GameObject)pair.Value).MarkInScene();
+				if (pair.Key is GameObject) ((GameObject)pair.Value).MarkInScene();
 			root.ActivateTree();
 			if (original is Component oc) return (Object)map[oc];
 			return root;
