@@ -14,7 +14,7 @@ using UnityEngine;
 	public class AutoLayout : MonoBehaviour
 	{
         [HideInInspector]
-        public QuadrantLayout quadrant = new QuadrantLayout();
+        public QuadrantLayout quadrant = QuadrantLayout.Quadrant1;
 		[HideInInspector]
 		public Vector2 margin = new Vector2(0f,0f);
 		

@@ -37,7 +37,7 @@ using UnityEngine;
         [HideInInspector]
         public bool customSceneHeight = false;
         [HideInInspector]
-        public float sceneHeight = 768.0f;
+        public float sceneHeight = ProjectSettings.SceneHeight;
 
         /// <summary>
         /// The setter also switches the Camera component, so the change applies at once.

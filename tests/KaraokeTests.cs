@@ -1,4 +1,4 @@
-// Issue 3: the karaoke app's jobs, through Main and SongItemsManager joined as the host's scene joins them.
+// The karaoke app's jobs, through Main and SongItemsManager joined as the host's scene joins them.
 using System;
 using System.Collections.Generic;
 using System.IO;
